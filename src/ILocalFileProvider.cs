@@ -1,0 +1,7 @@
+namespace CobranzaApp
+{
+    public interface ILocalFileProvider
+    {
+        string SaveFileToDisk { get; set; }
+    }
+}
