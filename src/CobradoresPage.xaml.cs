@@ -71,7 +71,7 @@ namespace CobranzaApp
                 agregarButton.IsEnabled = false;
                 agregarButton.Text = "Procesando..";
 
-                Cobradores cobradorExistente = await _restCobradores.obtenerCobradorPorUsuario(usuarioAppEntry.Text);
+                RootObjectCobradores cobradorExistente = await _restCobradores.obtenerCobradorPorUsuario(usuarioAppEntry.Text);
 
                 // A success of 1 means the server already knows this username, so the create is
                 // stopped here.

@@ -1,5 +1,4 @@
 using CobranzaApp.Utilidades;
-using CobranzaApp.WebServices;
 using Newtonsoft.Json;
 using System;
 using System.Net.Http;

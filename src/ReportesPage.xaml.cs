@@ -3,11 +3,50 @@ using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using Plugin.Messaging;
+using CobranzaApp.DAL;
+using CobranzaApp.SAL;
 
 namespace CobranzaApp
 {
 	public partial class ReportesPage : ContentPage
 	{
+		private RestBases _restBases;
+		private RestPagos _restPagos;
+		private RestPrestamos _restPrestamos;
+		private RestGastos _restGastos;
+		private RestReportes _restReportes;
+		private RestCobradores _restCobradores;
+		private string codUser = Utilidades.Utilidades.CodUsuarioLogueado;
+		private List<Cobrador> misCobradores;
+		public string BannerId { get; set; }
+
+		private Label lblOtrosReportes, lblFechaDesde, lblFechaHasta, lblBase, lblEL, lblFechaLiquidacion, lblTotalPrestamosDia,
+			lblTotalPagadoAInteres, lblTotalPagadoACapital, lblTotalPagosDia, lblTotalGastosDia, lblTotalLiquidadoDia, lblTotalNuevaCaja;
+		private DatePicker fechaDesde, fechaHasta;
+		private Picker pkrCobradores;
+		private Button btnCerrarCaja, btnInfoCapitalActual, btnInfoCarteraGeneral, btnInfoRptPagos, btnInfoRptPrestamos, btnInfoUtilidad,
+			btnVerBalanceGeneral, btnVerCapitalActual, btnVerCarteraEnMiRuta, btnVerComisionPorFechas, btnVerMovimientos, btnVerPdf,
+			btnVerRptCarteraPorRutas, btnVerRptPagos, btnVerRptPrestamos, btnVerUtilidad;
+		private StackLayout SLBtnCapitalActual, SLBtnCarteraGeneral, SLBtnCerrarCaja, SLBtnComision, SLBtnUtilidad, SLCarteraEnMiRuta,
+			SLModuloPublicidad, SLNuevaCaja, SLRprCarteraPorRutas, SLTextoBase;
+
+		/// <summary>
+		/// Sets BindingContext to the page itself so the banner's AdUnitId binding resolves to
+		/// BannerId.
+		/// </summary>
+		public ReportesPage()
+		{
+			_restBases = new RestBases();
+			_restPagos = new RestPagos();
+			_restPrestamos = new RestPrestamos();
+			_restGastos = new RestGastos();
+			_restReportes = new RestReportes();
+			_restCobradores = new RestCobradores();
+			BannerId = Utilidades.Utilidades.BannerId;
+			InitializeComponent();
+			BindingContext = this;
+		}
+
 		private async void BtnVerMovimientos_Clicked(object sender, EventArgs e)
 		{
 			try

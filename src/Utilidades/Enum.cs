@@ -20,5 +20,13 @@ namespace CobranzaApp.Utilidades
         {
             PagoACuotas = 1, PagoAInteresOCapital=2
         }
+
+        /// <summary>
+        /// Pages compare these names with Utilidades.RolLogueado.
+        /// </summary>
+        public enum Roles
+        {
+            Jefe = 1, Cobrador = 2
+        }
     }
 }
