@@ -75,11 +75,12 @@ namespace CobranzaApp.Host
         /// <summary>Runs the action on the main thread and waits until every handler it started has ended.</summary>
         public void Ejecutar(Action accion, int segundos = 30)
         {
+            if (EsHiloPrincipal) { accion(); return; }
             Post(_ => accion(), null);
             var limite = DateTime.UtcNow.AddSeconds(segundos);
             while (Volatile.Read(ref _pendientes) > 0)
             {
-                if (DateTime.UtcNow > limite) throw new TimeoutException("La pantalla no terminó en " + segundos + " s");
+                if (DateTime.UtcNow > limite && Interlocked.Exchange(ref _pendientes, 0) >= 0) throw new TimeoutException("La pantalla no terminó en " + segundos + " s");
                 Thread.Sleep(5);
             }
         }
@@ -174,6 +175,7 @@ namespace CobranzaApp.Host
                 app = new App();
                 app.DescendantAdded += (s, e) => { if (e.Element is Page p) Habilitar(p); };
                 Habilitar(app.MainPage);
+                Habilitar(((NavigationPage)app.MainPage).RootPage);
                 Mostrar(app.MainPage);
             });
             return app;

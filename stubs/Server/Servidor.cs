@@ -81,11 +81,18 @@ namespace CobranzaApp.Server
 
         #region Reglas generales
 
-        private static Tabla T(string nombre, string clave = null)
+        private static readonly Dictionary<string, string> Claves = new Dictionary<string, string>
+        {
+            ["Usuarios"] = "IdUsuario", ["ConfigInicial"] = "IdConfigInicial", ["Clientes"] = "IdCliente", ["Rutas"] = "IdRuta",
+            ["Cobradores"] = "IdCobrador", ["Prestamos"] = "IdPrestamo", ["Pagos"] = "IdPago", ["FechasPago"] = "Id", ["Gastos"] = "IdGasto",
+            ["CapitalInicial"] = "IdCapitalInicial", ["IngresosCapital"] = "IdIngresoCapital", ["RetirosCapital"] = "IdRetiroCapital", ["Bases"] = "IdBase",
+        };
+
+        private static Tabla T(string nombre)
         {
             if (!Tablas.TryGetValue(nombre, out var tabla))
             {
-                Tablas[nombre] = tabla = new Tabla { Clave = clave ?? "Id" + nombre };
+                Tablas[nombre] = tabla = new Tabla { Clave = Claves[nombre] };
             }
             return tabla;
         }
@@ -335,12 +342,12 @@ namespace CobranzaApp.Server
             s["eliminarPago.php"] = p => Eliminar(T("Pagos"), p.Cuerpo, "pago");
             s["eliminarPagosPorIdPrestamo.php"] = p =>
                 "Pagos eliminados: " + T("Pagos").Filas.RemoveAll(x => I(x, "IdPrestamo") == I(p.Cuerpo, "IdPrestamo"));
-            s["obtenerFechasPagoPorIdPrestamo.php"] = p => Lista("FechasPago", T("FechasPago", "Id").Filas.Where(x => I(x, "IdPrestamo") == p.QInt("IdPrestamo")));
-            s["crearFechasPago.php"] = p => Insertar(T("FechasPago", "Id"), p.Cuerpo, "Fechas de pago");
+            s["obtenerFechasPagoPorIdPrestamo.php"] = p => Lista("FechasPago", T("FechasPago").Filas.Where(x => I(x, "IdPrestamo") == p.QInt("IdPrestamo")));
+            s["crearFechasPago.php"] = p => Insertar(T("FechasPago"), p.Cuerpo, "Fechas de pago");
             s["actualizarFechasPago.php"] = p =>
             {
-                var fila = T("FechasPago", "Id").Filas.FirstOrDefault(x => I(x, "IdPrestamo") == I(p.Cuerpo, "IdPrestamo"));
-                if (fila == null) return Insertar(T("FechasPago", "Id"), p.Cuerpo, "Fechas de pago");
+                var fila = T("FechasPago").Filas.FirstOrDefault(x => I(x, "IdPrestamo") == I(p.Cuerpo, "IdPrestamo"));
+                if (fila == null) return Insertar(T("FechasPago"), p.Cuerpo, "Fechas de pago");
                 fila["Fechas"] = S(p.Cuerpo, "Fechas");
                 return "Fechas de pago actualizadas correctamente";
             };
@@ -359,22 +366,22 @@ namespace CobranzaApp.Server
             s["crearCapitalInicial.php"] = p => Insertar(T("CapitalInicial"), p.Cuerpo, "Capital inicial");
             s["actualizarCapitalInicial.php"] = p => Actualizar(T("CapitalInicial"), p.Cuerpo, "capital inicial", "ValorCapitalInicial", "FechaCapitalInicial");
             s["obtenerCapitalInicial.php"] = p => Lista("CapitalInicial", T("CapitalInicial").Filas.Where(x => S(x, "CodigoUsuarioCreador") == p.Q("CodigoUsuarioCreador")));
-            s["crearIngresoCapital.php"] = p => Insertar(T("IngresosCapital", "IdIngresoCapital"), p.Cuerpo, "Ingreso de capital");
-            s["obtenerIngresosCapital.php"] = p => Lista("IngresosCapital", T("IngresosCapital", "IdIngresoCapital").Filas
+            s["crearIngresoCapital.php"] = p => Insertar(T("IngresosCapital"), p.Cuerpo, "Ingreso de capital");
+            s["obtenerIngresosCapital.php"] = p => Lista("IngresosCapital", T("IngresosCapital").Filas
                 .Where(x => S(x, "CodigoUsuarioCreador") == p.Q("CodigoUsuarioCreador")).OrderByDescending(x => I(x, "IdIngresoCapital")));
-            s["crearRetiroCapital.php"] = p => Insertar(T("RetirosCapital", "IdRetiroCapital"), p.Cuerpo, "Retiro de capital");
-            s["obtenerRetirosCapital.php"] = p => Lista("RetirosCapital", T("RetirosCapital", "IdRetiroCapital").Filas
+            s["crearRetiroCapital.php"] = p => Insertar(T("RetirosCapital"), p.Cuerpo, "Retiro de capital");
+            s["obtenerRetirosCapital.php"] = p => Lista("RetirosCapital", T("RetirosCapital").Filas
                 .Where(x => S(x, "CodigoUsuarioCreador") == p.Q("CodigoUsuarioCreador")).OrderByDescending(x => I(x, "IdRetiroCapital")));
 
             // Bases (cajas)
-            s["crearBase.php"] = p => Insertar(T("Bases", "IdBase"), p.Cuerpo, "Caja");
-            s["actualizarBase.php"] = p => Actualizar(T("Bases", "IdBase"), p.Cuerpo, "caja", "ValorBase", "FechaBase");
-            s["obtenerBases.php"] = p => Lista("Bases", T("Bases", "IdBase").Filas);
-            s["obtenerBasesPorCodigoUsuarioCreador.php"] = p => Lista("Bases", T("Bases", "IdBase").Filas.Where(x => DelJefe(x, p.Q("CodigoUsuarioCreador"))));
-            s["obtenerBasesPorIdCobrador.php"] = p => Lista("Bases", T("Bases", "IdBase").Filas.Where(x => DelCobrador(x, p)));
-            s["obtenerUltimaBasePorCodigoUsuarioCreador.php"] = p => Lista("Bases", T("Bases", "IdBase").Filas
+            s["crearBase.php"] = p => Insertar(T("Bases"), p.Cuerpo, "Caja");
+            s["actualizarBase.php"] = p => Actualizar(T("Bases"), p.Cuerpo, "caja", "ValorBase", "FechaBase");
+            s["obtenerBases.php"] = p => Lista("Bases", T("Bases").Filas);
+            s["obtenerBasesPorCodigoUsuarioCreador.php"] = p => Lista("Bases", T("Bases").Filas.Where(x => DelJefe(x, p.Q("CodigoUsuarioCreador"))));
+            s["obtenerBasesPorIdCobrador.php"] = p => Lista("Bases", T("Bases").Filas.Where(x => DelCobrador(x, p)));
+            s["obtenerUltimaBasePorCodigoUsuarioCreador.php"] = p => Lista("Bases", T("Bases").Filas
                 .Where(x => S(x, "CodigoUsuarioCreador") == p.Q("CodigoUsuarioCreador") && I(x, "IdCobrador") == 0).OrderByDescending(x => I(x, "IdBase")).Take(1));
-            s["obtenerUltimaBasePorIdCobrador.php"] = p => Lista("Bases", T("Bases", "IdBase").Filas
+            s["obtenerUltimaBasePorIdCobrador.php"] = p => Lista("Bases", T("Bases").Filas
                 .Where(x => DelCobrador(x, p)).OrderByDescending(x => I(x, "IdBase")).Take(1));
 
             // Reportes

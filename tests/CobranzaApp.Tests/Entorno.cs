@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using CobranzaApp.DAL;
 using CobranzaApp.Host;
+using CobranzaApp.SAL;
 using Xamarin.Forms;
 using Xunit;
 
@@ -60,6 +62,55 @@ namespace CobranzaApp.Tests
         protected static void Pulsar(Button boton) => En(() => boton.SendClicked());
 
         protected static void Pulsar(Page pagina, string nombre) => Pulsar(Control<Button>(pagina, nombre));
+
+        protected static void Pulsar(ToolbarItem item) => En(() => ((IMenuItemController)item).Activate());
+
+        protected static ToolbarItem Menu(Page pagina, string texto)
+        {
+            var item = pagina.ToolbarItems.FirstOrDefault(t => t.Text == texto);
+            Assert.NotNull(item);
+            return item;
+        }
+
+        /// <summary>A new boss e-mail for each test: the session lives in Utilidades' statics.</summary>
+        protected static string NuevoEmail() => "j" + Guid.NewGuid().ToString("N").Substring(0, 10) + "@prueba.com";
+
+        /// <summary>Registers a user on the backend, as RegistroPage stores it.</summary>
+        protected static Usuario Registrar(string email, string password = "clave1234")
+        {
+            var usuario = new Usuario
+            {
+                NombreUsuario = "u" + email.Substring(1, 10), Email = email, Password = password, TieneAcceso = "Y", Device = "",
+                FechaRegistro = DateTime.Now, CodigoUsuario = email, FechaCorte = DateTime.Today.AddDays(40), TipoLicencia = "gratis"
+            };
+            new RestUsuarios().CrearUsuario(usuario).GetAwaiter().GetResult();
+            return usuario;
+        }
+
+        /// <summary>The user as the sign-in script sends it back (it never grants a licence).</summary>
+        protected static Usuario ComoLoEnviaElServidor(Usuario usuario)
+        {
+            var respuesta = new RestUsuarios().obtenerUsuario(usuario).GetAwaiter().GetResult();
+            Assert.Equal(1, respuesta.success);
+            return respuesta.Usuarios.Single();
+        }
+
+        /// <summary>Behind the licence check: Login's own ProcesarLoginJefe with the user the server sends.</summary>
+        protected void ProcesarLoginJefe(Usuario delServidor)
+        {
+            var login = (Login)((NavigationPage)App.MainPage).RootPage;
+            var metodo = typeof(Login).GetMethod("ProcesarLoginJefe", BindingFlags.Instance | BindingFlags.NonPublic);
+            En(() => metodo.Invoke(login, new object[] { delServidor }));
+        }
+
+        /// <summary>A new boss's session, started by ProcesarLoginJefe; returns his e-mail.</summary>
+        protected string IniciarSesionJefe()
+        {
+            var email = NuevoEmail();
+            ProcesarLoginJefe(ComoLoEnviaElServidor(Registrar(email)));
+            Assert.IsType<MenuPage>(((NavigationPage)App.MainPage).CurrentPage);
+            return email;
+        }
 
         protected static void Escribir(Page pagina, string nombre, string texto) => En(() => Control<Entry>(pagina, nombre).Text = texto);
     }
