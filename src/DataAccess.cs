@@ -49,10 +49,8 @@ namespace CobranzaApp
             connection.Insert(cliente);
         }
         //Update Cliente
-        public void UpdateCliente(Cliente cliente)
+        public void UpdateCliente(ClientesDTO cliente)
         {
-            // Takes a Cliente rather than a ClientesDTO; Update goes to the table mapped for the
-            // runtime type of the object passed.
             connection.Update(cliente);
         }
 
@@ -107,44 +105,44 @@ namespace CobranzaApp
         #endregion
 
         #region Prestamos
-        public void InsertPrestamo(Prestamo prestamo)
+        public void InsertPrestamo(PrestamosDTO prestamo)
         {
             connection.Insert(prestamo);
         }
         //Update Prestamo
-        public void UpdatePrestamo(Prestamo prestamo)
+        public void UpdatePrestamo(PrestamosDTO prestamo)
         {
             connection.Update(prestamo);
         }
 
         //Delete Prestamo
-        public void DeletePrestamo(Prestamo prestamo)
+        public void DeletePrestamo(PrestamosDTO prestamo)
         {
             connection.Delete(prestamo);
         }
         //Getting Prestamo
-        public Prestamo GetPrestamo(int IdPrestamo)
+        public PrestamosDTO GetPrestamo(int IdPrestamo)
         {
 
-            return connection.Table<Prestamo>().FirstOrDefault(connection => connection.IdPrestamo == IdPrestamo);
+            return connection.Table<PrestamosDTO>().FirstOrDefault(connection => connection.IdPrestamo == IdPrestamo);
         }
 
         //Getting Prestamos
-        public List<Prestamo> GetPrestamos()
+        public List<PrestamosDTO> GetPrestamos()
         {
-            return connection.Table<Prestamo>().OrderBy(c => c.ValorPrestamo).ToList();
+            return connection.Table<PrestamosDTO>().OrderBy(c => c.ValorPrestamo).ToList();
         }
         //Getting Prestamos By Client Id
-        public List<Prestamo> GetPrestamosPorIdCliente(int idCliente)
+        public List<PrestamosDTO> GetPrestamosPorIdCliente(int idCliente)
         {
             // Newest loan first, assuming ids grow with insertion.
-            return connection.Table<Prestamo>().Where(w => w.IdCliente.Equals(idCliente)).OrderByDescending(c => c.IdPrestamo).ToList();
+            return connection.Table<PrestamosDTO>().Where(w => w.IdCliente.Equals(idCliente)).OrderByDescending(c => c.IdPrestamo).ToList();
         }
         //Retorna el número de registros si existe algún prestamo para un idCliente determinado
         public int ConsultaSiExistenRegistrosPorIdCliente(int idCliente)
         {
             // Zero means the customer has no loans.
-            var count = connection.Table<Prestamo>().Where(c => c.IdCliente == idCliente).Select(q => q.IdPrestamo).Count();
+            var count = connection.Table<PrestamosDTO>().Where(c => c.IdCliente == idCliente).Select(q => q.IdPrestamo).Count();
             return count;
         }
         #endregion
