@@ -53,7 +53,7 @@ namespace CobranzaApp
                     var response = await _restRutas.obtenerRutasPorCodigoUsuarioCreador(codUser);
                     misRutas = response.Rutas;
 
-                    RutaPkr.Items.Clear();
+                    RutaPkr.ItemsSource = null;
                     RutaPkr.Title = "Seleccione un grupo";
                     RutaPkr.ItemsSource = misRutas;
                     RutaPkr.ItemDisplayBinding = new Binding("NombreRuta");
@@ -65,7 +65,7 @@ namespace CobranzaApp
                     var response = await _restRutas.obtenerRutasPorIdCobrador(idCobrador);
                     misRutas = response.Rutas;
 
-                    RutaPkr.Items.Clear();
+                    RutaPkr.ItemsSource = null;
                     RutaPkr.Title = "Seleccione un grupo";
                     RutaPkr.ItemsSource = misRutas;
                     RutaPkr.ItemDisplayBinding = new Binding("NombreRuta");

@@ -243,6 +243,7 @@ namespace CobranzaApp
                             posicionEnListaEntry.Focus();
                             actualizarButton.IsEnabled = true;
                             actualizarButton.Text = "Actualizar datos del cliente";
+                            return;
                         }
                         //si la nueva posicion es menor a la anterior
                         else
@@ -326,6 +327,7 @@ namespace CobranzaApp
                             posicionEnListaEntry.Focus();
                             actualizarButton.IsEnabled = true;
                             actualizarButton.Text = "Actualizar datos del cliente";
+                            return;
                         }
                         else
                         {

@@ -95,9 +95,9 @@ namespace CobranzaApp
                 if (cobradores.success == 1)
                 {
                     misCobradores = cobradores.Cobradores;
-                    // Items is cleared before ItemsSource is set, because the picker cannot hold
-                    // manual items and an ItemsSource at the same time.
-                    pkrCobrador.Items.Clear();
+                    // The old ItemsSource is dropped before the new one is set, so the page can
+                    // reload its collectors each time it appears.
+                    pkrCobrador.ItemsSource = null;
                     pkrCobrador.ItemsSource = misCobradores;
                     // Each Cobrador shows its NombreCobrador as the picker text.
                     pkrCobrador.ItemDisplayBinding = new Binding("NombreCobrador");

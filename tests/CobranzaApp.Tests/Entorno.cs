@@ -37,8 +37,12 @@ namespace CobranzaApp.Tests
             App = Plataforma.IniciarApp();
         }
 
-        /// <summary>No handler may have thrown on the main thread.</summary>
-        public void Dispose() => Assert.Empty(Plataforma.Hilo.Errores);
+        /// <summary>No handler may have thrown on the main thread, nor a page have shown its 'Error' alert.</summary>
+        public void Dispose()
+        {
+            Assert.Empty(Plataforma.Hilo.Errores);
+            Assert.DoesNotContain(Alertas, a => a.Titulo == "Error");
+        }
 
         /// <summary>The alerts shown since the test began.</summary>
         protected List<Alerta> Alertas => Plataforma.Alertas.Skip(_primeraAlerta).ToList();
@@ -111,6 +115,27 @@ namespace CobranzaApp.Tests
             Assert.IsType<MenuPage>(((NavigationPage)App.MainPage).CurrentPage);
             return email;
         }
+
+        protected static Ruta NuevaRuta(string email, string nombre)
+        {
+            new RestRutas().CrearRuta(new Ruta { NombreRuta = nombre, DescripcionRuta = "Zona " + nombre, CodigoUsuarioCreador = email, IdCobrador = 0 }).Wait();
+            return new RestRutas().obtenerRutasPorCodigoUsuarioCreador(email).Result.Rutas.Last(r => r.NombreRuta == nombre);
+        }
+
+        protected static Cliente NuevoCliente(string email, Ruta ruta, string nombre, int posicion, decimal saldo = 0)
+        {
+            new RestClientes().CrearCliente(new Cliente
+            {
+                NombresCliente = nombre, ApellidosCliente = "Pérez", DireccionCliente = "Calle 1", NumeroContactoCliente = "3001234567", Activo = 1,
+                FechaRegistroCliente = DateTime.Today, PosicionCliente = posicion, IdRuta = ruta.IdRuta, CodigoUsuarioCreador = email, Saldo = saldo, EmailCliente = "c@prueba.com"
+            }).Wait();
+            return Clientes(email).Last(c => c.NombresCliente == nombre);
+        }
+
+        protected static List<Cliente> Clientes(string email) =>
+            new RestClientes().obtenerClientesPorCodigoUsuarioCreador(email).Result.Clientes ?? new List<Cliente>();
+
+        protected static List<T> Lista<T>(ListView lista) => lista.ItemsSource?.Cast<T>().ToList() ?? new List<T>();
 
         protected static void Escribir(Page pagina, string nombre, string texto) => En(() => Control<Entry>(pagina, nombre).Text = texto);
     }
