@@ -247,9 +247,10 @@ namespace CobranzaApp
                     fechas = fechasPago.Fechas;
                 }
                 // The stored string begins with a comma, so the first element is empty; only the
-                // last element is used, as the due date.
+                // last element is used, as the due date. With no date there the due date stays.
                 var fechaPagoLitsa = fechas.Split(',');
-                _fechaVencimiento = Convert.ToDateTime(fechaPagoLitsa.Last());
+                if (!string.IsNullOrEmpty(fechaPagoLitsa.Last()))
+                    _fechaVencimiento = Convert.ToDateTime(fechaPagoLitsa.Last());
                 _prestamoGlobal.FechaVencimiento = _fechaVencimiento;
                 await _restPrestamos.ActualizarPrestamo(_prestamoGlobal);
                 actualizarSaldoEnCliente();

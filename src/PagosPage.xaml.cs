@@ -169,7 +169,7 @@ namespace CobranzaApp
                 // first await, so this reset lands before its payment loop reads ultimoAbono. That
                 // lets the loop pick up the newly created payment as the latest one.
                 ultimoAbono = string.Empty;
-                if (Utilidades.Utilidades.TipoLicencia != "Pago")
+                if (Utilidades.Utilidades.TipoLicencia != "pago")
                 {
                     Utilidades.Utilidades.MostrarIntersticial();
                 }

@@ -186,6 +186,11 @@ namespace CobranzaApp.Host
             IsPlatformEnabled.SetValue(pagina, true);
             if (pagina is NavigationPage nav)
             {
+                // As a phone's animated transition, each push or pop ends on a later turn of the main thread.
+                var controlador = (INavigationPageController)nav;
+                controlador.PushRequested += (s, e) => e.Task = Transicion();
+                controlador.PopRequested += (s, e) => e.Task = Transicion();
+                controlador.PopToRootRequested += (s, e) => e.Task = Transicion();
                 nav.Pushed += (s, e) =>
                 {
                     var pila = nav.Navigation.NavigationStack;
@@ -209,6 +214,13 @@ namespace CobranzaApp.Host
                     ((IPageController)tabs.CurrentPage)?.SendAppearing();
                 };
             }
+        }
+
+        private static Task<bool> Transicion()
+        {
+            var fin = new TaskCompletionSource<bool>();
+            Hilo.Post(_ => fin.SetResult(true), null);
+            return fin.Task;
         }
 
         private static void Mostrar(Page pagina) => ((IPageController)pagina).SendAppearing();

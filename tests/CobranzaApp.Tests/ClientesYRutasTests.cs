@@ -11,8 +11,6 @@ namespace CobranzaApp.Tests
 {
     public class ClientesYRutasTests : Entorno
     {
-        private NavigationPage Nav => (NavigationPage)App.MainPage;
-
         private void Pestana(int indice)
         {
             var menu = (MenuPage)Nav.CurrentPage;

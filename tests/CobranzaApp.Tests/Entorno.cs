@@ -51,6 +51,12 @@ namespace CobranzaApp.Tests
 
         protected Page Actual => Plataforma.PaginaActual(App);
 
+        protected NavigationPage Nav => (NavigationPage)App.MainPage;
+
+        protected void Abrir(Page pagina) => En(() => Nav.PushAsync(pagina));
+
+        protected static string Texto(Page pagina, string nombre) => Control<Label>(pagina, nombre).Text;
+
         protected static void En(Action accion) => Plataforma.Ejecutar(accion);
 
         /// <summary>A named control: from the XAML name scope, else the page's field of that name.</summary>
@@ -131,6 +137,26 @@ namespace CobranzaApp.Tests
             }).Wait();
             return Clientes(email).Last(c => c.NombresCliente == nombre);
         }
+
+        protected static Prestamo NuevoPrestamo(string email, Cliente cliente, decimal valor, decimal interes = 20, DateTime? fecha = null)
+        {
+            var prestamos = new RestPrestamos();
+            prestamos.CrearPrestamo(new Prestamo
+            {
+                IdCliente = cliente.IdCliente, FechaPrestamo = fecha ?? DateTime.Today, ValorPrestamo = valor, Interes = interes, ValorCapital = valor,
+                TotalPagarPrestamo = valor + valor * interes / 100, TipoCobro = "Cobro semanal", CodigoUsuarioCreador = email
+            }).Wait();
+            return prestamos.obtenerPrestamosPorIdCliente(cliente.IdCliente.ToString()).Result.Prestamos.OrderBy(p => p.IdPrestamo).Last();
+        }
+
+        protected static void NuevoPago(string email, Prestamo prestamo, string tipo, decimal valor, DateTime? fecha = null, string nota = null) =>
+            new RestPagos().CrearPago(new Pago { IdPrestamo = prestamo.IdPrestamo, FechaPago = fecha ?? DateTime.Today, TipoPago = tipo, ValorPago = valor, NotaPago = nota, CodigoUsuarioCreador = email }).Wait();
+
+        protected static List<Pago> Pagos(Prestamo prestamo) =>
+            new RestPagos().obtenerPagosPorIdPrestamo(prestamo.IdPrestamo.ToString()).Result.Pagos ?? new List<Pago>();
+
+        protected static Prestamo Releer(Prestamo prestamo) =>
+            new RestPrestamos().obtenerPrestamosPorId(prestamo.IdPrestamo.ToString()).Result.Prestamos.Single();
 
         protected static List<Cliente> Clientes(string email) =>
             new RestClientes().obtenerClientesPorCodigoUsuarioCreador(email).Result.Clientes ?? new List<Cliente>();

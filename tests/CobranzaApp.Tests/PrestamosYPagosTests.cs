@@ -1,0 +1,205 @@
+using System;
+using System.IO;
+using System.Linq;
+using CobranzaApp.DAL;
+using CobranzaApp.Host;
+using CobranzaApp.SAL;
+using Plugin.Messaging;
+using Xamarin.Forms;
+using Xunit;
+
+namespace CobranzaApp.Tests
+{
+    public class PrestamosYPagosTests : Entorno
+    {
+        /// <summary>An amount as the pages show it, in the culture Login sets.</summary>
+        private static string N(decimal valor) => string.Format(new System.Globalization.CultureInfo("es-ES"), "{0:n}", valor);
+
+        private static decimal SaldoGuardado(string email, Cliente cliente) => Clientes(email).Single(c => c.IdCliente == cliente.IdCliente).Saldo;
+
+        private (string email, Cliente cliente) ClienteDeSesion()
+        {
+            var email = IniciarSesionJefe();
+            return (email, NuevoCliente(email, NuevaRuta(email, "Norte"), "Ana", 1));
+        }
+
+        [Fact]
+        public void UnPrestamoNuevoValidaSeGuardaConSuTotalYAbreSusPagos()
+        {
+            var (email, cliente) = ClienteDeSesion();
+            var pagina = new PrestamosPage(cliente);
+            Abrir(pagina);
+            Pulsar(pagina, "agregarButton");
+            Assert.Equal("Debe ingresar el valor a prestar", UltimaAlerta.Mensaje);
+            Escribir(pagina, "valorPrestamoEntry", "1000");
+            Pulsar(pagina, "agregarButton");
+            Assert.Equal("Debe ingresar el interés", UltimaAlerta.Mensaje);
+            Escribir(pagina, "interesEntry", "20");
+            Pulsar(pagina, "agregarButton");
+            Assert.Equal("Debe seleccionar un tipo de cobro", UltimaAlerta.Mensaje);
+
+            En(() => Control<Picker>(pagina, "pickerTipoCobro").SelectedIndex = 1);
+            Pulsar(pagina, "agregarButton");
+            var guardado = new RestPrestamos().obtenerPrestamosPorIdCliente(cliente.IdCliente.ToString()).Result.Prestamos.Single();
+            Assert.Equal((1000m, 20m, 1200m, "Cobro quincenal", 0), (guardado.ValorPrestamo, guardado.Interes, guardado.TotalPagarPrestamo, guardado.TipoCobro, guardado.EstadoPrestamo));
+            Assert.Equal(1000m, SaldoGuardado(email, cliente));
+            var pagos = Assert.IsType<PagosPage>(Actual);
+            Assert.Equal(guardado.IdPrestamo.ToString(), Texto(pagos, "lblValorIdPrestamo"));
+        }
+
+        [Fact]
+        public void LaPaginaDelPrestamoMuestraLoPagadoYGuardaSuEstado()
+        {
+            var (email, cliente) = ClienteDeSesion();
+            var prestamo = NuevoPrestamo(email, cliente, 1000);
+            NuevoPago(email, prestamo, "Pago de interés", 200);
+            NuevoPago(email, prestamo, "Abono a capital", 300);
+            var pagina = new PagosPage(prestamo, cliente);
+            Abrir(pagina);
+            Assert.Equal(new[] { N(200), N(300), N(500), N(700), N(140) },
+                new[] { "lblValorValorPagadoAInteres", "lblValorValorPagadoACapital", "lblValorValorPagado", "lblValorSaldoCapital", "lblInteresAPagarEnCorte" }.Select(n => Texto(pagina, n)));
+            Assert.Equal(0, Releer(prestamo).EstadoPrestamo);
+
+            NuevoPago(email, prestamo, "Abono a capital", 700);
+            En(() => Nav.PopAsync());
+            Abrir(new PagosPage(prestamo, cliente));
+            Assert.Equal(1, Releer(prestamo).EstadoPrestamo);
+        }
+
+        [Fact]
+        public void UnPagoValidaSeGuardaActualizaElSaldoYSoloLaLicenciaGratisVeAnuncio()
+        {
+            var (email, cliente) = ClienteDeSesion();
+            var prestamo = NuevoPrestamo(email, cliente, 1000);
+            var pagina = new PagosPage(prestamo, cliente);
+            Abrir(pagina);
+            Pulsar(pagina, "agregarPagoButton");
+            Assert.Equal("Debe seleccionar el tipo de pago", UltimaAlerta.Mensaje);
+            En(() => Control<Picker>(pagina, "pickerTipoPago").SelectedIndex = 1);
+            Pulsar(pagina, "agregarPagoButton");
+            Assert.Equal("Debe ingresar el valor del pago", UltimaAlerta.Mensaje);
+
+            int anuncios = AnunciosHost.Mostrados.Count;
+            Escribir(pagina, "valorPagoEntry", "400");
+            Escribir(pagina, "notaPago", "primer abono");
+            Pulsar(pagina, "agregarPagoButton");
+            var pago = Assert.Single(Pagos(prestamo));
+            Assert.Equal(("Abono a capital", 400m, "primer abono"), (pago.TipoPago, pago.ValorPago, pago.NotaPago));
+            Assert.Equal(N(600), Texto(pagina, "lblValorSaldoCapital"));
+            Assert.Equal(600m, SaldoGuardado(email, cliente));
+            Assert.Equal(anuncios + 1, AnunciosHost.Mostrados.Count);
+
+            Utilidades.Utilidades.TipoLicencia = "pago";
+            Escribir(pagina, "valorPagoEntry", "100");
+            Pulsar(pagina, "agregarPagoButton");
+            Assert.Equal(2, Pagos(prestamo).Count);
+            Assert.Equal(anuncios + 1, AnunciosHost.Mostrados.Count);
+        }
+
+        [Fact]
+        public void LosPagosSeListanDelMasNuevoYSeEditanOEliminanConElSaldo()
+        {
+            var (email, cliente) = ClienteDeSesion();
+            var prestamo = NuevoPrestamo(email, cliente, 1000);
+            NuevoPago(email, prestamo, "Abono a capital", 100);
+            NuevoPago(email, prestamo, "Abono a capital", 200);
+            Abrir(new PagosPage(prestamo, cliente));
+            Pulsar(Actual, "btnListaPagos");
+            var lista = Control<ListView>(Actual, "listViewListaPagos");
+            Assert.Equal(new[] { 200m, 100m }, Lista<Pago>(lista).Select(p => p.ValorPago));
+
+            En(() => lista.SelectedItem = Lista<Pago>(lista)[0]);
+            var edicion = Assert.IsType<EditPagoPage>(Actual);
+            En(() => Control<Picker>(edicion, "pickerTipoPago").SelectedIndex = 0);
+            Escribir(edicion, "valorPagoEntry", "50");
+            Escribir(edicion, "notaPagoEntry", "corregido");
+            Pulsar(edicion, "btnActualizarPago");
+            Assert.Equal(("Pago de interés", 50m, "corregido"), Pagos(prestamo).Where(p => p.ValorPago == 50).Select(p => (p.TipoPago, p.ValorPago, p.NotaPago)).Single());
+            Assert.Equal(900m, SaldoGuardado(email, cliente));
+            Assert.IsType<ListaPagosPage>(Actual);
+
+            lista = Control<ListView>(Actual, "listViewListaPagos");
+            En(() => lista.SelectedItem = Lista<Pago>(lista).Single(p => p.ValorPago == 100));
+            Plataforma.RespuestaAlerta = false;
+            Pulsar(Actual, "btnEliminarPago");
+            Assert.Equal(2, Pagos(prestamo).Count);
+            Plataforma.RespuestaAlerta = true;
+            Pulsar(Actual, "btnEliminarPago");
+            Assert.Equal(50m, Pagos(prestamo).Single().ValorPago);
+            Assert.Equal(1000m, SaldoGuardado(email, cliente));
+        }
+
+        [Fact]
+        public void LosPrestamosDelClienteSeListanYAbrenSuPagina()
+        {
+            var (email, cliente) = ClienteDeSesion();
+            Abrir(new ListaPrestamosPage(cliente));
+            Assert.Equal("No existen préstamos registrados para este cliente", UltimaAlerta.Mensaje);
+            Assert.IsType<ListaClientesPage>(Actual);
+
+            NuevoPrestamo(email, cliente, 1000);
+            var cancelado = NuevoPrestamo(email, cliente, 300);
+            cancelado.EstadoPrestamo = 1;
+            new RestPrestamos().ActualizarPrestamo(cancelado).Wait();
+            Abrir(new ListaPrestamosPage(cliente));
+            var lista = Control<ListView>(Actual, "listaListView");
+            Assert.Equal(new[] { (1000m, 0), (300m, 1) }, Lista<Prestamo>(lista).Select(p => (p.ValorPrestamo, p.EstadoPrestamo)));
+            En(() => lista.SelectedItem = Lista<Prestamo>(lista)[1]);
+            Assert.Equal(cancelado.IdPrestamo.ToString(), Texto(Assert.IsType<PagosPage>(Actual), "lblValorIdPrestamo"));
+        }
+
+        [Fact]
+        public void EditarUnPrestamoLoGuardaYSoloSeEliminaCanceladoOSinPagos()
+        {
+            var (email, cliente) = ClienteDeSesion();
+            var prestamo = NuevoPrestamo(email, cliente, 1000);
+            Abrir(new PagosPage(prestamo, cliente));
+            Pulsar(Actual, "btnEditarPrestamo");
+            var edicion = Assert.IsType<EditPrestamoPage>(Actual);
+            Escribir(edicion, "valorPrestamoEntry", "1500");
+            Pulsar(edicion, "btnActualizarPrestamo");
+            Assert.Equal((1500m, 1800m), (Releer(prestamo).ValorPrestamo, Releer(prestamo).TotalPagarPrestamo));
+            Assert.Equal(1500m, SaldoGuardado(email, cliente));
+            Assert.Equal(N(1500), Texto(Assert.IsType<PagosPage>(Actual), "lblValorValorPrestamo"));
+            Assert.Equal(3, Nav.Navigation.NavigationStack.Count);
+
+            NuevoPago(email, prestamo, "Pago de interés", 100);
+            Pulsar(Actual, "btnEditarPrestamo");
+            Pulsar(Actual, "btnEliminarPrestamo");
+            Assert.StartsWith("Para eliminar un préstamo, ya debe estar cancelado", UltimaAlerta.Mensaje);
+            Assert.Single(Pagos(prestamo));
+
+            En(() => Control<Switch>(Actual, "estadoPrestamoSwitch").IsToggled = true);
+            Pulsar(Actual, "btnEliminarPrestamo");
+            Assert.Null(new RestPrestamos().obtenerPrestamosPorIdCliente(cliente.IdCliente.ToString()).Result.Prestamos);
+            Assert.Empty(Pagos(prestamo));
+            Assert.Equal(0m, SaldoGuardado(email, cliente));
+            Assert.IsType<ListaClientesPage>(Actual);
+        }
+
+        [Fact]
+        public void ElEstadoDeCuentaSeImprimeYSeEnviaPorCorreoSmsYWhatsapp()
+        {
+            var (email, cliente) = ClienteDeSesion();
+            var prestamo = NuevoPrestamo(email, cliente, 1000);
+            NuevoPago(email, prestamo, "Abono a capital", 250);
+            Utilidades.Utilidades.HabilitaImpresionEstadoCuenta = "Y";
+            Utilidades.Utilidades.NombreImpresora = "Impresora " + Guid.NewGuid().ToString("N");
+            var pagina = new PagosPage(prestamo, cliente);
+            Abrir(pagina);
+            Assert.True(Control<StackLayout>(pagina, "SLImprimir").IsVisible);
+
+            Pulsar(pagina, "btnImprimirEstadoCuenta");
+            var impreso = File.ReadAllText(BlueToothHost.Archivo(Utilidades.Utilidades.NombreImpresora));
+            Assert.Contains("préstamo con ID Número " + prestamo.IdPrestamo, impreso);
+            Assert.Contains("Su nuevo saldo en capital es de " + N(750) + ".", impreso);
+
+            Pulsar(pagina, "btnEnviarCorreo");
+            Assert.StartsWith("EMAIL c@prueba.com [Estado de cuenta]: Sr(a) usuario(a)", File.ReadAllLines(Messaging.Registro).Last());
+            Pulsar(pagina, "btnEnviarSMS");
+            Assert.StartsWith("SMS 3001234567: Sr(a) usuario(a)", File.ReadAllLines(Messaging.Registro).Last());
+            Pulsar(pagina, "btnEnviarWhatsapp");
+            Assert.StartsWith("whatsapp://send?phone=3001234567&text=", Plataforma.UrisAbiertas.Last().OriginalString);
+        }
+    }
+}
