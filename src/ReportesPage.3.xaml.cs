@@ -7,7 +7,7 @@ namespace CobranzaApp
     public partial class ReportesPage : ContentPage
     {
         /// <summary>
-        /// Builds the page in code; only some buttons get Clicked handlers here.
+        /// Builds the page in code and joins each button to its handler.
         /// </summary>
         private void InitializeComponent()
         {
@@ -255,12 +255,14 @@ namespace CobranzaApp
                 TextColor = Color.White,
                 BackgroundColor = azul
             };
+            btnVerMovimientos.Clicked += BtnVerMovimientos_Clicked;
 
             btnCerrarCaja = new Button
             {
                 Text = "CERRAR CAJA",
                 TextColor = Color.ForestGreen
             };
+            btnCerrarCaja.Clicked += BtnCerrarCaja_Clicked;
             SLBtnCerrarCaja = new StackLayout
             {
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
@@ -303,6 +305,8 @@ namespace CobranzaApp
                 TextColor = azul
             };
             btnInfoRptPrestamos = new Button { Text = "?", TextColor = azul };
+            btnVerRptPrestamos.Clicked += BtnVerRptPrestamos_Clicked;
+            btnInfoRptPrestamos.Clicked += BtnInfoRptPrestamos_Clicked;
             Grid.SetColumn(btnVerRptPrestamos, 0);
             Grid.SetColumn(btnInfoRptPrestamos, 1);
             var slRptPrestamos = new StackLayout
@@ -329,6 +333,8 @@ namespace CobranzaApp
                 TextColor = azul
             };
             btnInfoRptPagos = new Button { Text = "?", TextColor = azul };
+            btnVerRptPagos.Clicked += BtnVerRptPagos_Clicked;
+            btnInfoRptPagos.Clicked += BtnInfoRptPagos_Clicked;
             Grid.SetColumn(btnVerRptPagos, 0);
             Grid.SetColumn(btnInfoRptPagos, 1);
             var slRptPagos = new StackLayout
@@ -396,6 +402,7 @@ namespace CobranzaApp
             };
             btnVerCapitalActual.Clicked += BtnVerCapitalActual_Clicked;
             btnInfoCapitalActual = new Button { Text = "?", TextColor = azul };
+            btnInfoCapitalActual.Clicked += BtnInfoCapitalActual_Clicked;
             Grid.SetColumn(btnVerCapitalActual, 0);
             Grid.SetColumn(btnInfoCapitalActual, 1);
             SLBtnCapitalActual = new StackLayout

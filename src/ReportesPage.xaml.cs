@@ -47,6 +47,46 @@ namespace CobranzaApp
 			BindingContext = this;
 		}
 
+		/// <summary>
+		/// What the detailed lists show: the boss alone while the collector picker is hidden;
+		/// otherwise 'Ver todo', the boss or the collector picked.
+		/// </summary>
+		private (string opcion, int idCobrador) OpcionDeReporte()
+		{
+			if (!pkrCobradores.IsVisible || pkrCobradores.SelectedIndex == 1)
+				return (Utilidades.Enum.OpcionesParaReportes.Jefe.ToString(), 0);
+			if (pkrCobradores.SelectedIndex <= 0)
+				return (Utilidades.Enum.OpcionesParaReportes.Todos.ToString(), 0);
+			return (Utilidades.Enum.OpcionesParaReportes.Cobrador.ToString(), misCobradores[pkrCobradores.SelectedIndex].IdCobrador);
+		}
+
+		private async void BtnVerRptPrestamos_Clicked(object sender, EventArgs e)
+		{
+			var (opcion, idCobrador) = OpcionDeReporte();
+			await Navigation.PushAsync(new ListaRptPrestamos(fechaDesde.Date, fechaHasta.Date, opcion, idCobrador));
+		}
+
+		private async void BtnVerRptPagos_Clicked(object sender, EventArgs e)
+		{
+			var (opcion, idCobrador) = OpcionDeReporte();
+			await Navigation.PushAsync(new ListaRptPagos(fechaDesde.Date, fechaHasta.Date, opcion, idCobrador));
+		}
+
+		void BtnInfoRptPrestamos_Clicked(object sender, EventArgs e)
+		{
+			DisplayAlert("Información", "Muestra la lista de los préstamos realizados entre las fechas seleccionadas, con su fecha, el cliente y el valor prestado.", "Aceptar");
+		}
+
+		void BtnInfoRptPagos_Clicked(object sender, EventArgs e)
+		{
+			DisplayAlert("Información", "Muestra la lista de los pagos recibidos entre las fechas seleccionadas, con su fecha, el cliente, el valor y la nota del pago.", "Aceptar");
+		}
+
+		void BtnInfoCapitalActual_Clicked(object sender, EventArgs e)
+		{
+			DisplayAlert("Información", "Muestra tu capital actual: tu capital inicial con los ingresos y retiros de capital que hayas registrado.", "Aceptar");
+		}
+
 		private async void BtnVerMovimientos_Clicked(object sender, EventArgs e)
 		{
 			try
