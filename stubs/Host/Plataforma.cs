@@ -80,7 +80,12 @@ namespace CobranzaApp.Host
             var limite = DateTime.UtcNow.AddSeconds(segundos);
             while (Volatile.Read(ref _pendientes) > 0)
             {
-                if (DateTime.UtcNow > limite && Interlocked.Exchange(ref _pendientes, 0) >= 0) throw new TimeoutException("La pantalla no terminó en " + segundos + " s");
+                if (DateTime.UtcNow > limite)
+                {
+                    // A stuck screen is abandoned, so the next call starts from an idle count.
+                    Interlocked.Exchange(ref _pendientes, 0);
+                    throw new TimeoutException("La pantalla no terminó en " + segundos + " s");
+                }
                 Thread.Sleep(5);
             }
         }

@@ -55,6 +55,9 @@ namespace CobranzaApp.Tests
 
         protected void Abrir(Page pagina) => En(() => Nav.PushAsync(pagina));
 
+        /// <summary>An amount as the pages show it, in the culture Login sets.</summary>
+        protected static string N(decimal valor) => string.Format(new System.Globalization.CultureInfo("es-ES"), "{0:n}", valor);
+
         protected static string Texto(Page pagina, string nombre) => Control<Label>(pagina, nombre).Text;
 
         protected static void En(Action accion) => Plataforma.Ejecutar(accion);

@@ -12,9 +12,6 @@ namespace CobranzaApp.Tests
 {
     public class PrestamosYPagosTests : Entorno
     {
-        /// <summary>An amount as the pages show it, in the culture Login sets.</summary>
-        private static string N(decimal valor) => string.Format(new System.Globalization.CultureInfo("es-ES"), "{0:n}", valor);
-
         private static decimal SaldoGuardado(string email, Cliente cliente) => Clientes(email).Single(c => c.IdCliente == cliente.IdCliente).Saldo;
 
         private (string email, Cliente cliente) ClienteDeSesion()

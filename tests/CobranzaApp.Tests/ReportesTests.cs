@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using CobranzaApp.DAL;
 using CobranzaApp.Host;
@@ -12,8 +11,6 @@ namespace CobranzaApp.Tests
     public class ReportesTests : Entorno
     {
         private static readonly DateTime Desde = DateTime.Today.AddDays(-3), Hasta = DateTime.Today.AddDays(-1);
-
-        private static string N(decimal valor) => string.Format(new CultureInfo("es-ES"), "{0:n}", valor);
 
         /// <summary>A boss with loans, payments and expenses inside the range and outside it.</summary>
         private string JefeConMovimientos()
