@@ -144,6 +144,8 @@ namespace CobranzaApp
                     if (itemConfigInicial.CodigoUsuarioCreador.Equals(codUser) && itemConfigInicial.IdCobrador == 0)
                     {
                         existe = true;
+                        Utilidades.Utilidades.HabilitaImpresionEstadoCuenta = itemConfigInicial.ImprimirEstadoCuenta;
+                        Utilidades.Utilidades.NombreImpresora = itemConfigInicial.NombreImpresora;
                     }
                 }
 

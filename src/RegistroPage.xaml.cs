@@ -142,7 +142,7 @@ namespace CobranzaApp
 					Device = string.Empty,
 					FechaRegistro = DateTime.Now,
 					CodigoUsuario = EmailEntry.Text,
-					FechaCorte = FechaServidor.AddDays(40),
+					FechaCorte = (FechaServidor == default(DateTime) ? DateTime.Today : FechaServidor).AddDays(40),
 					TipoLicencia = "gratis"
 				};
 

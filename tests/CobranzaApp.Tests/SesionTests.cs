@@ -200,7 +200,9 @@ namespace CobranzaApp.Tests
         [Fact]
         public void ConfiguracionMuestraGuardaLasOpcionesYLaImpresora()
         {
-            var email = IniciarSesionJefe();
+            var email = NuevoEmail();
+            var usuario = ComoLoEnviaElServidor(Registrar(email));
+            ProcesarLoginJefe(usuario);
             Pulsar(Menu(Actual.Parent as Page, "Configuraciones"));
             var pagina = Actual;
             var impresoras = Control<Picker>(pagina, "pkrImpresoras");
@@ -222,6 +224,12 @@ namespace CobranzaApp.Tests
             Assert.Equal("Impresora 2", Utilidades.Utilidades.NombreImpresora);
             var guardada = new RestConfigInicial().obtenerMiConfigInicial(new ConfigInicial { CodigoUsuarioCreador = email }).Result.ConfigInicial.Single();
             Assert.Equal(("Y", "Y", "N", "Impresora 2"), (guardada.ImprimirEstadoCuenta, guardada.OcultarClientesSinSaldo, guardada.OmitirDomingos, guardada.NombreImpresora));
+
+            Pulsar(Menu(Actual.Parent as Page, "Cerrar sesión"));
+            Utilidades.Utilidades.HabilitaImpresionEstadoCuenta = "N";
+            Utilidades.Utilidades.NombreImpresora = "Seleccione una impresora...";
+            ProcesarLoginJefe(usuario);
+            Assert.Equal(("Y", "Impresora 2"), (Utilidades.Utilidades.HabilitaImpresionEstadoCuenta, Utilidades.Utilidades.NombreImpresora));
         }
     }
 }
