@@ -40,6 +40,8 @@ namespace CobranzaApp
             try
             {
                 base.OnAppearing();
+                agregarButton.IsEnabled = true;
+                agregarButton.Text = "Crear cliente";
                 // Paid licences hide the ad banner; every other licence type keeps it visible.
                 if (Utilidades.Utilidades.TipoLicencia == "pago")
                 {
@@ -115,8 +117,8 @@ namespace CobranzaApp
                 }
 
                 // Disabling the button keeps a second tap from creating the same client twice
-                // while the server calls run. On success it stays disabled because the page
-                // navigates away; only the error path re-enables it.
+                // while the server calls run. On success the page navigates away and the button
+                // is given back when the page appears again; the error path re-enables it.
                 agregarButton.IsEnabled = false;
                 agregarButton.Text = "Procesando..";
 

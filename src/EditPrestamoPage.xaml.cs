@@ -83,18 +83,20 @@ namespace CobranzaApp
                     TotalPagarPrestamo = decimal.Parse(totalPagarValorLbl.Text.Replace('.', ',')),
                     TipoCobro = pickerTipoCobro.Items[pickerTipoCobro.SelectedIndex],
                     ValorCapital = decimal.Parse(valorPrestamoEntry.Text.Replace('.', ',')),
-                    FechaVencimiento = _fechaVencimiento
+                    FechaVencimiento = _fechaVencimiento,
+                    EstadoPrestamo = prestamo.EstadoPrestamo
 				};
                 _prestamoGlobal = miPrestamo;
 
 
 				var mensajeActualiazado = await _restPrestamos.ActualizarPrestamo(_prestamoGlobal);
 				await DisplayAlert("Confirmación", mensajeActualiazado, "Aceptar");
-                // Removes this page and the one below it before pushing PagosPage, so returning
-                // from PagosPage skips both.
-                Navigation.RemovePage(Navigation.NavigationStack.Last());
-                Navigation.RemovePage(Navigation.NavigationStack.Last()); //Remueve la página que tenemos en el stack para evitar que aparezcan muchas pantallas de informe
+                // Removes this page and the one below it once PagosPage is pushed over them, so
+                // neither appears again and returning from PagosPage skips both.
+                var anteriores = Navigation.NavigationStack.Skip(Navigation.NavigationStack.Count - 2).ToList();
 				await Navigation.PushAsync(new PagosPage(miPrestamo, _cliente));
+                foreach (var pagina in anteriores)
+                    Navigation.RemovePage(pagina); //Remueve la página que tenemos en el stack para evitar que aparezcan muchas pantallas de informe
 
                 // These run after navigation, on a page already removed from the stack.
                 btnActualizarPrestamo.IsEnabled = true;

@@ -255,6 +255,7 @@ namespace CobranzaApp
                         }
                         else
                         {
+                            listaListView2.ItemsSource = null;
                             await DisplayAlert("Alerta!", "No hay clientes con pagos pendientes para el día de hoy.", "Aceptar");
                           
                         }
@@ -338,6 +339,7 @@ namespace CobranzaApp
                             }
                             else
                             {
+                                listaListView2.ItemsSource = null;
                                 await DisplayAlert("Alerta!", "No hay clientes con pagos pendientes para el día de hoy.", "Aceptar");
                             }
                         }

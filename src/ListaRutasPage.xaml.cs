@@ -75,12 +75,15 @@ namespace CobranzaApp
                     CodUser = Utilidades.Utilidades.CodUsuarioLogueado;
                     resultRutas = await _restRutas.obtenerRutasPorCodigoUsuarioCreador(CodUser);
 
-                    // Groups are shown sorted by name; when success is not 1 only a notice is
-                    // shown and the list keeps its previous contents.
+                    // Groups are shown sorted by name; when success is not 1 the list is emptied
+                    // and a notice is shown.
                     if(resultRutas.success.Equals(1))
                         listaDeRutas.ItemsSource = resultRutas.Rutas.OrderBy(c => c.NombreRuta);
                     else
+                    {
+                        listaDeRutas.ItemsSource = null;
                         await DisplayAlert("Alerta!", "Aún no existen grupos de clientes registrados.", "Aceptar");
+                    }
                 }
                 else
                 {
@@ -91,7 +94,10 @@ namespace CobranzaApp
                     if (resultRutas.success.Equals(1))
                         listaDeRutas.ItemsSource = resultRutas.Rutas.OrderBy(c => c.NombreRuta);
                     else
+                    {
+                        listaDeRutas.ItemsSource = null;
                         await DisplayAlert("Alerta!", "Aún no tienes grupos de clientes asignados, comunicate con tu jefe para que te asigne un grupo de clientes", "Aceptar");
+                    }
                 }
 
                 listaDeRutas.IsRefreshing = false;

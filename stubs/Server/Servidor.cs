@@ -286,7 +286,7 @@ namespace CobranzaApp.Server
             };
             s["crearCliente.php"] = p => Insertar(T("Clientes"), p.Cuerpo, "Cliente");
             s["actualizarCliente.php"] = p => Actualizar(T("Clientes"), p.Cuerpo, "cliente", "NumDocCliente", "NombresCliente", "ApellidosCliente",
-                "DireccionCliente", "NumeroContactoCliente", "EmailCliente", "PosicionCliente", "IdRuta", "Saldo", "Activo", "IdCobrador", "CodigoUsuarioCreador");
+                "DireccionCliente", "NumeroContactoCliente", "EmailCliente", "PosicionCliente", "IdRuta", "Saldo", "Activo", "IdCobrador", "CodigoUsuarioCreador", "FechaRegistroCliente");
             s["eliminarCliente.php"] = p => Eliminar(T("Clientes"), p.Cuerpo, "cliente");
 
             // Rutas y cobradores

@@ -31,7 +31,7 @@ namespace CobranzaApp.Tests
         {
             var email = IniciarSesionJefe();
             var norte = NuevaRuta(email, "Norte");
-            NuevoCliente(email, norte, "Ana", 1);
+            var ana = NuevoCliente(email, norte, "Ana", 1);
             Pestana(1);
             var lista = Control<ListView>(Actual, "listaDeRutas");
             Assert.Equal(("Norte", "1"), Lista<Ruta>(lista).Select(r => (r.NombreRuta, r.CantidadClientes)).Single());
@@ -67,6 +67,14 @@ namespace CobranzaApp.Tests
             Pulsar(Actual, "btnEliminarRuta");
             Assert.Equal("Grupo eliminado correctamente", UltimaAlerta.Mensaje);
             Assert.Equal("Norte", new RestRutas().obtenerRutasPorCodigoUsuarioCreador(email).Result.Rutas.Single().NombreRuta);
+
+            new RestClientes().EliminarCliente(ana).Wait();
+            Pestana(0);
+            Pestana(1);
+            lista = Control<ListView>(Actual, "listaDeRutas");
+            En(() => lista.SelectedItem = Lista<Ruta>(lista).Single());
+            Pulsar(Actual, "btnEliminarRuta");
+            Assert.Empty(Lista<Ruta>(Control<ListView>(Actual, "listaDeRutas")));
         }
 
         [Fact]
@@ -124,6 +132,8 @@ namespace CobranzaApp.Tests
             En(() => Nav.PopAsync());
             Assert.Same(pagina, Actual);
             Assert.Equal(2, picker.Items.Count);
+            var boton = Control<Button>(pagina, "agregarButton");
+            Assert.Equal((true, "Crear cliente"), (boton.IsEnabled, boton.Text));
             En(() => Nav.PushAsync(pagina = new ClientesPage()));
             picker = Control<Picker>(pagina, "RutaPkr");
             Escribir(pagina, "nombreClienteEntry", "Dora");
@@ -163,6 +173,9 @@ namespace CobranzaApp.Tests
 
             new RestPagos().CrearPago(new Pago { IdPrestamo = prestamos.obtenerPrestamosPorIdCliente(beto.IdCliente.ToString()).Result.Prestamos.Single().IdPrestamo,
                 FechaPago = DateTime.Now, TipoPago = "Pago de interés", ValorPago = 10, CodigoUsuarioCreador = email }).Wait();
+            Recargar();
+            Assert.Equal("No hay clientes con pagos pendientes para el día de hoy.", UltimaAlerta.Mensaje);
+            Assert.Empty(Lista<Cliente>(lista));
             ConfigurarListado(email, "Y", "N", "N");
             Recargar();
             Assert.Equal(new[] { "Caro", "Ana" }, Lista<Cliente>(lista).Select(c => c.NombresCliente));
@@ -198,9 +211,11 @@ namespace CobranzaApp.Tests
 
             Escribir(pagina, "posicionEnListaEntry", "2");
             Escribir(pagina, "nombreClienteEntry", "Nora");
+            En(() => Control<DatePicker>(pagina, "fechaRegistroDatePicker").Date = new DateTime(2024, 11, 5));
             Pulsar(pagina, "actualizarButton");
             Assert.Equal("Cliente actualizado correctamente", UltimaAlerta.Mensaje);
             Assert.Equal("N1,Nora,N2,N3", Orden(norte));
+            Assert.Equal(new DateTime(2024, 11, 5), Clientes(email).Single(c => c.NombresCliente == "Nora").FechaRegistroCliente.Date);
 
             pagina = AbrirCliente(Clientes(email).Single(c => c.NombresCliente == "N1"));
             Escribir(pagina, "posicionEnListaEntry", "3");

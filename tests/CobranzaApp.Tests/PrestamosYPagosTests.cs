@@ -151,10 +151,13 @@ namespace CobranzaApp.Tests
             var (email, cliente) = ClienteDeSesion();
             var prestamo = NuevoPrestamo(email, cliente, 1000);
             Abrir(new PagosPage(prestamo, cliente));
+            var vueltas = 0;
+            Actual.Appearing += (s, e) => vueltas++;
             Pulsar(Actual, "btnEditarPrestamo");
             var edicion = Assert.IsType<EditPrestamoPage>(Actual);
             Escribir(edicion, "valorPrestamoEntry", "1500");
             Pulsar(edicion, "btnActualizarPrestamo");
+            Assert.Equal(0, vueltas);
             Assert.Equal((1500m, 1800m), (Releer(prestamo).ValorPrestamo, Releer(prestamo).TotalPagarPrestamo));
             Assert.Equal(1500m, SaldoGuardado(email, cliente));
             Assert.Equal(N(1500), Texto(Assert.IsType<PagosPage>(Actual), "lblValorValorPrestamo"));
@@ -172,6 +175,13 @@ namespace CobranzaApp.Tests
             Assert.Empty(Pagos(prestamo));
             Assert.Equal(0m, SaldoGuardado(email, cliente));
             Assert.IsType<ListaClientesPage>(Actual);
+
+            var pagado = NuevoPrestamo(email, cliente, 100);
+            NuevoPago(email, pagado, "Pago de interés", 120);
+            Abrir(new PagosPage(pagado, cliente));
+            Pulsar(Actual, "btnEditarPrestamo");
+            Pulsar(Actual, "btnActualizarPrestamo");
+            Assert.Equal(1, Releer(pagado).EstadoPrestamo);
         }
 
         [Fact]
