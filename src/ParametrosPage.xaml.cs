@@ -206,9 +206,10 @@ namespace CobranzaApp
 
 
                     baseInicialEntry.Text = string.Empty;
-                    // After a successful create, the create button stays hidden, because the
-                    // refresh below decides which button to show.
+                    // After a successful create, the create button is hidden and enabled again, because
+                    // the refresh below decides which button to show.
                     btnGuardarBasInicial.IsVisible = false;
+                    btnGuardarBasInicial.IsEnabled = true;
                     btnGuardarBasInicial.Text = "Crear caja inicial";
                     OnAppearing();
 

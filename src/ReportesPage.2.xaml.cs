@@ -196,6 +196,7 @@ namespace CobranzaApp
                 }
                 // First() throws when the boss has bases but none with IdCobrador 0.
                 ultimaBase = listaBases.OrderByDescending(b => b.IdBase).First();
+                SLTextoBase.IsVisible = true;
 
                 if (ultimaBase.FechaBase == DateTime.MinValue)
                 {

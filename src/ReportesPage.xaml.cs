@@ -768,12 +768,10 @@ namespace CobranzaApp
 								lblTotalNuevaCaja.Text = string.Format("{0:n}", ValorFinalBase);
 								lblTotalNuevaCaja.TextColor = Color.ForestGreen;
 
-								// This reads the date left in the label by the previous query,
-								// before line 638 overwrites it with this query's end date. So the
-								// close-box button depends on what was shown last. If that date is
-								// today or later, the new-box panel is hidden; otherwise the
-								// close-box button is shown.
-								if (lblFechaLiquidacion.IsVisible && Convert.ToDateTime(lblFechaLiquidacion.Text) >= DateTime.Now.Date)
+								// The last closing just read decides, as the label showed it when
+								// the page loaded: if it is dated today or later, the new-box panel
+								// is hidden; otherwise the close-box button is shown.
+								if (ultimaBase.FechaBase.Date >= DateTime.Now.Date)
 								{
 									SLNuevaCaja.IsVisible = false;
 								}

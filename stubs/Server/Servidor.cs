@@ -144,14 +144,21 @@ namespace CobranzaApp.Server
         {
             fila[tabla.Clave] = tabla.Siguiente++;
             tabla.Filas.Add(fila);
-            return nombre + " creado correctamente";
+            return nombre + " cread" + Concordancia(nombre) + " correctamente";
+        }
+
+        /// <summary>The participle's ending that agrees with the noun: caja creada, fechas de pago creadas, gasto creado.</summary>
+        private static string Concordancia(string nombre)
+        {
+            var palabra = nombre.Split(' ')[0].ToLowerInvariant();
+            return (palabra.TrimEnd('s').EndsWith("a") || palabra.EndsWith("ón") ? "a" : "o") + (palabra.EndsWith("s") ? "s" : "");
         }
 
         /// <summary>Changes only the given columns of the row with the body's key; owner columns keep their value when null or 0.</summary>
         private static string Actualizar(Tabla tabla, JsonObject cuerpo, string nombre, params string[] columnas)
         {
             var fila = tabla.Buscar(S(cuerpo, tabla.Clave));
-            if (fila == null) return "No existe el " + nombre + " " + S(cuerpo, tabla.Clave);
+            if (fila == null) return "No existe " + (Concordancia(nombre) == "a" ? "la " : "el ") + nombre + " " + S(cuerpo, tabla.Clave);
             foreach (var c in columnas)
             {
                 if (!cuerpo.ContainsKey(c)) continue;
@@ -159,15 +166,15 @@ namespace CobranzaApp.Server
                 if (Duenos.Contains(c) && (valor == null || valor == "0")) continue;
                 fila[c] = cuerpo[c]?.DeepClone();
             }
-            return char.ToUpper(nombre[0]) + nombre.Substring(1) + " actualizado correctamente";
+            return char.ToUpper(nombre[0]) + nombre.Substring(1) + " actualizad" + Concordancia(nombre) + " correctamente";
         }
 
         private static string Eliminar(Tabla tabla, JsonObject cuerpo, string nombre)
         {
             var fila = tabla.Buscar(S(cuerpo, tabla.Clave));
-            if (fila == null) return "No existe el " + nombre + " " + S(cuerpo, tabla.Clave);
+            if (fila == null) return "No existe " + (Concordancia(nombre) == "a" ? "la " : "el ") + nombre + " " + S(cuerpo, tabla.Clave);
             tabla.Filas.Remove(fila);
-            return char.ToUpper(nombre[0]) + nombre.Substring(1) + " eliminado correctamente";
+            return char.ToUpper(nombre[0]) + nombre.Substring(1) + " eliminad" + Concordancia(nombre) + " correctamente";
         }
 
         /// <summary>The boss's rows and his collectors'.</summary>

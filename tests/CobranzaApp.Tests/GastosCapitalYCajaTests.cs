@@ -118,6 +118,19 @@ namespace CobranzaApp.Tests
             Pulsar(pagina, "btnActualizarBasInicial");
             Assert.Equal(new[] { 800m, 950m }, new RestBases().ObtenerBasesPorCodigoUsuarioCreador(email).Result.Bases.Select(b => b.ValorBase));
             Assert.Equal(new[] { 800m, 950m }, Lista<Base>(Control<ListView>(pagina, "listaBases")).Select(b => b.ValorBase));
+
+            foreach (var nombre in new[] { "Rafael", "Nuria" })
+                new RestCobradores().CrearCobrador(new Cobrador { NombreCobrador = nombre, UsuarioApp = nombre + email, PasswordApp = "clave1234", CodigoJefe = email }).Wait();
+            En(() => Nav.PopAsync());
+            pagina = DesdeElMenu("Administrar caja");
+            var cobradores = Control<Picker>(pagina, "pkrCobradores");
+            En(() => cobradores.SelectedIndex = 1);
+            Escribir(pagina, "baseInicialEntry", "500");
+            Pulsar(pagina, "btnGuardarBasInicial");
+            En(() => cobradores.SelectedIndex = 2);
+            Assert.Equal("El cobrador aún no tiene caja registrada.", UltimaAlerta.Mensaje);
+            var crear = Control<Button>(pagina, "btnGuardarBasInicial");
+            Assert.Equal((true, true), (crear.IsVisible, crear.IsEnabled));
         }
 
         [Fact]

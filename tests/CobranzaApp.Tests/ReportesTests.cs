@@ -47,10 +47,16 @@ namespace CobranzaApp.Tests
             var menu = (MenuPage)Nav.CurrentPage;
             En(() => menu.CurrentPage = menu.Children[1]);
             reportes = AbrirReportes(Desde, Hasta);
+            Assert.True(Control<StackLayout>(reportes, "SLTextoBase").IsVisible);
             Pulsar(reportes, "btnVerMovimientos");
             Assert.Equal(new[] { N(300), N(150), N(50), N(100), N(20), N(830) },
                 new[] { "lblTotalPrestamosDia", "lblTotalPagosDia", "lblTotalPagadoAInteres", "lblTotalPagadoACapital", "lblTotalGastosDia", "lblTotalNuevaCaja" }.Select(n => Texto(reportes, n)));
             Assert.True(Control<StackLayout>(reportes, "SLBtnCerrarCaja").IsVisible);
+
+            En(() => Control<DatePicker>(reportes, "fechaHasta").Date = DateTime.Today);
+            Pulsar(reportes, "btnVerMovimientos");
+            Pulsar(reportes, "btnVerMovimientos");
+            Assert.True(Control<StackLayout>(reportes, "SLNuevaCaja").IsVisible);
         }
 
         [Fact]

@@ -219,7 +219,7 @@ namespace CobranzaApp.Tests
             });
             Pulsar(pagina, "btnGuardarCambios");
 
-            Assert.Equal("Configuración actualizado correctamente", Alertas.First(a => a.Titulo == "Confirmación").Mensaje);
+            Assert.Equal("Configuración actualizada correctamente", Alertas.First(a => a.Titulo == "Confirmación").Mensaje);
             Assert.Equal("Y", Utilidades.Utilidades.HabilitaImpresionEstadoCuenta);
             Assert.Equal("Impresora 2", Utilidades.Utilidades.NombreImpresora);
             var guardada = new RestConfigInicial().obtenerMiConfigInicial(new ConfigInicial { CodigoUsuarioCreador = email }).Result.ConfigInicial.Single();
