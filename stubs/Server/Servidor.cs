@@ -144,8 +144,12 @@ namespace CobranzaApp.Server
         {
             fila[tabla.Clave] = tabla.Siguiente++;
             tabla.Filas.Add(fila);
-            return nombre + " cread" + Concordancia(nombre) + " correctamente";
+            return Hecho(nombre, "cread");
         }
+
+        /// <summary>The reply "Caja creada correctamente": the noun, then the participle agreeing with it.</summary>
+        private static string Hecho(string nombre, string participio) =>
+            char.ToUpper(nombre[0]) + nombre.Substring(1) + " " + participio + Concordancia(nombre) + " correctamente";
 
         /// <summary>The participle's ending that agrees with the noun: caja creada, fechas de pago creadas, gasto creado.</summary>
         private static string Concordancia(string nombre)
@@ -154,11 +158,14 @@ namespace CobranzaApp.Server
             return (palabra.TrimEnd('s').EndsWith("a") || palabra.EndsWith("ón") ? "a" : "o") + (palabra.EndsWith("s") ? "s" : "");
         }
 
+        private static string NoExiste(Tabla tabla, JsonObject cuerpo, string nombre) =>
+            "No existe " + (Concordancia(nombre) == "a" ? "la " : "el ") + nombre + " " + S(cuerpo, tabla.Clave);
+
         /// <summary>Changes only the given columns of the row with the body's key; owner columns keep their value when null or 0.</summary>
         private static string Actualizar(Tabla tabla, JsonObject cuerpo, string nombre, params string[] columnas)
         {
             var fila = tabla.Buscar(S(cuerpo, tabla.Clave));
-            if (fila == null) return "No existe " + (Concordancia(nombre) == "a" ? "la " : "el ") + nombre + " " + S(cuerpo, tabla.Clave);
+            if (fila == null) return NoExiste(tabla, cuerpo, nombre);
             foreach (var c in columnas)
             {
                 if (!cuerpo.ContainsKey(c)) continue;
@@ -166,15 +173,15 @@ namespace CobranzaApp.Server
                 if (Duenos.Contains(c) && (valor == null || valor == "0")) continue;
                 fila[c] = cuerpo[c]?.DeepClone();
             }
-            return char.ToUpper(nombre[0]) + nombre.Substring(1) + " actualizad" + Concordancia(nombre) + " correctamente";
+            return Hecho(nombre, "actualizad");
         }
 
         private static string Eliminar(Tabla tabla, JsonObject cuerpo, string nombre)
         {
             var fila = tabla.Buscar(S(cuerpo, tabla.Clave));
-            if (fila == null) return "No existe " + (Concordancia(nombre) == "a" ? "la " : "el ") + nombre + " " + S(cuerpo, tabla.Clave);
+            if (fila == null) return NoExiste(tabla, cuerpo, nombre);
             tabla.Filas.Remove(fila);
-            return char.ToUpper(nombre[0]) + nombre.Substring(1) + " eliminad" + Concordancia(nombre) + " correctamente";
+            return Hecho(nombre, "eliminad");
         }
 
         /// <summary>The boss's rows and his collectors'.</summary>
