@@ -6,6 +6,7 @@ namespace CobranzaApp
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using System.Threading.Tasks;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
@@ -55,8 +56,8 @@ namespace CobranzaApp
                 string mensaje = await _restPagos.EliminarPago( pago );
                 await DisplayAlert( "Eliminación", mensaje, "Aceptar" );
                 // The balance is refreshed only after the server reports the deletion, so the
-                // fetched balance can reflect the removed payment.
-                actualizarSaldoEnCliente();
+                // fetched balance can reflect the removed payment, and it is saved before the pop.
+                await actualizarSaldoEnCliente();
                 // After the pop, the button reset below acts on a page that is no longer shown.
                 await Navigation.PopAsync();
                 //ahora habilito el botón nuevamente 
@@ -112,7 +113,7 @@ namespace CobranzaApp
                     IdPrestamo = pago.IdPrestamo,
                     FechaPago = Convert.ToDateTime( fechaPagoDatePicker.Date ),
                     TipoPago = tipoPago,
-                    ValorPago = Convert.ToDecimal( valorPagoEntry.Text.Replace( ".", "," ).Replace( ",", "," ) ),
+                    ValorPago = Convert.ToDecimal( valorPagoEntry.Text.Replace( ".", "," ).Replace( ",", "," ), Utilidades.Utilidades.FormatoDecimal ),
                     NotaPago = notaPagoEntry.Text
                 };
                 //-----
@@ -131,7 +132,7 @@ namespace CobranzaApp
                 await DisplayAlert( "Confirmación", mensaje, "Aceptar" );
                 // The balance is read again only after the update message, so it can include the
                 // corrected amount.
-                actualizarSaldoEnCliente();
+                await actualizarSaldoEnCliente();
                 await Navigation.PopAsync();
                 //ahora habilito el botón nuevamente 
                 btnActualizarPago.IsEnabled = true;
@@ -201,7 +202,7 @@ namespace CobranzaApp
 
 
         //métodos para actualizar el saldo en el cliente
-        private async void actualizarSaldoEnCliente()
+        private async Task actualizarSaldoEnCliente()
         {
             //consumir el servicio para obtener el saldo del cliente -> para actualizar el saldo en el cliente
             var respuestaSaldo = await _restClientes.obtenerSaldoDelCliente( _cliente.IdCliente.ToString() );//una petición rest
@@ -212,10 +213,10 @@ namespace CobranzaApp
             foreach ( Saldo item in lst_saldos )
             {
                 // An empty or null balance string counts as 0. A dot is turned into a comma before
-                // conversion, so "1500.50" becomes "1500,50" and is parsed under the current
-                // culture. With several entries the last one wins. With none, the client's balance
-                // keeps its old value but is still sent back.
-                _cliente.Saldo = string.IsNullOrEmpty( item.miSaldo ) == true ? 0 : Convert.ToDecimal( item.miSaldo.Replace( ".", "," ).Replace( ",", "," ) );
+                // conversion, so "1500.50" becomes "1500,50" and is read with ',' as the decimal
+                // separator. With several entries the last one wins. With none, the client's
+                // balance keeps its old value but is still sent back.
+                _cliente.Saldo = string.IsNullOrEmpty( item.miSaldo ) == true ? 0 : Convert.ToDecimal( item.miSaldo.Replace( ".", "," ).Replace( ",", "," ), Utilidades.Utilidades.FormatoDecimal );
             }
             //ahora actualizar el saldo
             string m = await _restClientes.ActualizarCliente( _cliente );

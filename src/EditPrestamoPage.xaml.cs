@@ -6,6 +6,7 @@ using CobranzaApp.DAL;
 using CobranzaApp.SAL;
 using CobranzaApp.Utilidades;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace CobranzaApp
 {
@@ -77,12 +78,13 @@ namespace CobranzaApp
                     IdPrestamo = prestamo.IdPrestamo,
                     IdCliente = int.Parse(idClienteEntry.Text),
                     FechaPrestamo = Convert.ToDateTime(fechaPrestamoDatePicker.Date),
-                    ValorPrestamo = decimal.Parse(valorPrestamoEntry.Text.Replace('.',',')),
-                    Interes = decimal.Parse(interesEntry.Text.Replace('.', ',')),
+                    ValorPrestamo = decimal.Parse(valorPrestamoEntry.Text.Replace('.',','), Utilidades.Utilidades.FormatoDecimal),
+                    Interes = decimal.Parse(interesEntry.Text.Replace('.', ','), Utilidades.Utilidades.FormatoDecimal),
+                    CantidadCuotasPrestamo = int.Parse(cantidadCuotasEntry.Text),
                     CuotaPrestamo = decimal.Parse(cuotaValorLbl.Text),
-                    TotalPagarPrestamo = decimal.Parse(totalPagarValorLbl.Text.Replace('.', ',')),
+                    TotalPagarPrestamo = decimal.Parse(totalPagarValorLbl.Text.Replace('.', ','), Utilidades.Utilidades.FormatoDecimal),
                     TipoCobro = pickerTipoCobro.Items[pickerTipoCobro.SelectedIndex],
-                    ValorCapital = decimal.Parse(valorPrestamoEntry.Text.Replace('.', ',')),
+                    ValorCapital = decimal.Parse(valorPrestamoEntry.Text.Replace('.', ','), Utilidades.Utilidades.FormatoDecimal),
                     FechaVencimiento = _fechaVencimiento,
                     EstadoPrestamo = prestamo.EstadoPrestamo
 				};
@@ -164,8 +166,7 @@ namespace CobranzaApp
 
                         if (miConfig.OmitirDomingos == "Y")
                         {
-                            // CantidadCuotasPrestamo is read from _prestamoGlobal, but the object
-                            // built on update never sets it, so it holds that property's default.
+                            // CantidadCuotasPrestamo is the loan's quota count, kept by the update.
                             for (int i = 0; i < _prestamoGlobal.CantidadCuotasPrestamo; i++)
                             {
                                 fechaPago = Utilidades.Utilidades.obtenerDiasDePagoSinDomingo(1, fechaPago);
@@ -238,12 +239,13 @@ namespace CobranzaApp
             try
             {
                 //FECHAS DE PAGOS
-                while (rptFechasP.success == 0)
+                if (rptFechasP.success == 0)
                 { 
                     rptFechasP = await _restFechasPago.obtenerFechasPagoPorIdPrestamo(_prestamoGlobal.IdPrestamo);
                 }
                 var fechas = string.Empty;
-                foreach (var fechasPago in rptFechasP.FechasPago)
+                // Asked once: with no dates stored the list is empty and the due date stays.
+                foreach (var fechasPago in rptFechasP.FechasPago ?? new List<FechasPago>())
                 {
                     // Keeps only the Fechas string of the last record returned.
                     fechas = fechasPago.Fechas;
@@ -255,7 +257,7 @@ namespace CobranzaApp
                     _fechaVencimiento = Convert.ToDateTime(fechaPagoLitsa.Last());
                 _prestamoGlobal.FechaVencimiento = _fechaVencimiento;
                 await _restPrestamos.ActualizarPrestamo(_prestamoGlobal);
-                actualizarSaldoEnCliente();
+                await actualizarSaldoEnCliente();
             }
             catch (Exception ex)
             {
@@ -273,8 +275,8 @@ namespace CobranzaApp
         //Se calcula conmo modalidad de pago el interes
 		private void CalcularValores()
 		{
-            decimal valorInteres = Convert.ToDecimal(valorPrestamoEntry.Text.Replace('.', ',')) * Convert.ToDecimal(interesEntry.Text.Replace('.', ',')) / 100;
-			decimal totalPagar = Convert.ToDecimal(valorPrestamoEntry.Text.Replace('.', ',')) + valorInteres;
+            decimal valorInteres = Convert.ToDecimal(valorPrestamoEntry.Text.Replace('.', ','), Utilidades.Utilidades.FormatoDecimal) * Convert.ToDecimal(interesEntry.Text.Replace('.', ','), Utilidades.Utilidades.FormatoDecimal) / 100;
+			decimal totalPagar = Convert.ToDecimal(valorPrestamoEntry.Text.Replace('.', ','), Utilidades.Utilidades.FormatoDecimal) + valorInteres;
 			totalPagarValorLbl.Text = totalPagar.ToString();
 		}
 
@@ -352,8 +354,8 @@ namespace CobranzaApp
                     // stack.
                     Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 2]); //Remueve la página que tenemos en el stack para evitar que aparezcan muchas pantallas de informe
 					await Navigation.PopAsync();
-					// Called after the page has been popped and is not awaited.
-					actualizarSaldoEnCliente();
+					// Called after the page has been popped; its errors reach the catch below.
+					await actualizarSaldoEnCliente();
                 }
 				else
 				{
@@ -366,6 +368,8 @@ namespace CobranzaApp
 			catch (Exception ex)
 			{
 				await DisplayAlert("Error", ex.Message.ToString(), "Aceptar");
+                btnEliminarPrestamo.IsEnabled = true;
+                btnEliminarPrestamo.Text = "Eliminar préstamo";
 			}
 		}
 
@@ -417,14 +421,14 @@ namespace CobranzaApp
 			}
 		}
 
-		private async void actualizarSaldoEnCliente()
+		private async Task actualizarSaldoEnCliente()
 		{
 			var rptSaldoCliente = await _restClientes.obtenerSaldoDelCliente(_cliente.IdCliente.ToString());
             foreach (var elemento in rptSaldoCliente.Saldo)
             {
                 // The Replace(",",",") does nothing; with several records the last one's balance
                 // wins, and an empty balance counts as 0.
-                _cliente.Saldo = string.IsNullOrEmpty(elemento.miSaldo) ? 0 : Convert.ToDecimal(elemento.miSaldo.Replace(".",",").Replace(",",","));
+                _cliente.Saldo = string.IsNullOrEmpty(elemento.miSaldo) ? 0 : Convert.ToDecimal(elemento.miSaldo.Replace(".",",").Replace(",",","), Utilidades.Utilidades.FormatoDecimal);
             }
             var mensaje = await _restClientes.ActualizarCliente(_cliente);
 		}

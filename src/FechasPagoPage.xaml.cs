@@ -17,14 +17,14 @@ namespace CobranzaApp
     public partial class FechasPagoPage : ContentPage
     {
         List<FechasPago> misFechasDePago;
-        string strMisfechasDePago;
+        string strMisfechasDePago = string.Empty;
         string[] arrayMisFechasDePago;
 
         protected async override  void OnAppearing()
         {          
 
             // Each pass overwrites the string, so only the last element's Fechas is used; with an
-            // empty list it stays null and Split throws.
+            // empty list it stays empty and one blank line is shown.
             foreach (var item in misFechasDePago) //item= FechasPago
             {
                 strMisfechasDePago = item.Fechas;

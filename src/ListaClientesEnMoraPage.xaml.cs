@@ -76,8 +76,11 @@ namespace CobranzaApp
             try
             {
                 // The items come from r.Clientes, so the selected item is cast to Cliente and
-                // handed to the edit page.
+                // handed to the edit page. A cleared selection opens nothing, and the selection is
+                // cleared after the push so the same client can be tapped again.
+                if (e.SelectedItem == null) return;
                 await Navigation.PushAsync(new EditClientePage((Cliente)e.SelectedItem));
+                listViewClientesEnMora.SelectedItem = null;
             }
             catch (Exception ex)
             {

@@ -364,8 +364,11 @@ namespace CobranzaApp
             try
             {
                 // The selected item is passed with an "as" cast. ItemSelected also fires when the
-                // selection changes to nothing, and in that case SelectedItem is null.
+                // selection changes to nothing, and then nothing is opened; the selection is
+                // cleared after the push so the same row can be tapped again.
+                if (e.SelectedItem == null) return;
                 await Navigation.PushAsync(new EditClientePage(e.SelectedItem as Cliente));
+                listaListView2.SelectedItem = null;
             }
             catch (Exception ex)
             {

@@ -40,8 +40,11 @@ namespace CobranzaApp
 		{
 			try
 			{
-				// The selected client is opened for editing on top of this page.
+				// The selected client is opened for editing on top of this page; a cleared
+				// selection opens nothing, and the selection is cleared so the row can be tapped again.
+				if (e.SelectedItem == null) return;
 				await Navigation.PushAsync(new EditClientePage((Cliente)e.SelectedItem));
+				listaClientesPorRuta.SelectedItem = null;
 			}
 			catch (Exception ex)
 			{

@@ -48,7 +48,9 @@ namespace CobranzaApp
         {
             try
             {
+                if (e.SelectedItem == null) return;
                 await Navigation.PushAsync(new EditGastoPage((Gasto)e.SelectedItem));
+                listViewlistaGastos.SelectedItem = null;
             }
             catch(Exception ex)
             {

@@ -41,8 +41,8 @@ namespace CobranzaApp
         }
 
         /// <summary>
-        /// Fires on every change of selection. Selection is never cleared here, so tapping the same
-        /// row again raises no event. A null SelectedItem passes a null Pago to EditPagoPage.
+        /// Fires on every change of selection. A cleared selection (null) opens nothing, and the
+        /// selection is cleared after the push, so the same row can be tapped again.
         /// </summary>
         private async void ListViewListaPagos_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
@@ -50,8 +50,10 @@ namespace CobranzaApp
             {
                 // A cast failure or a navigation error is shown to the user instead of ending the
                 // app, because an async void handler has no caller to catch it.
+                if (e.SelectedItem == null) return;
                 Pago _selectPago = (Pago)e.SelectedItem;
                 await Navigation.PushAsync(new EditPagoPage(_selectPago, prestamo, _cliente));
+                listViewListaPagos.SelectedItem = null;
             }
             catch (Exception ex)
             {

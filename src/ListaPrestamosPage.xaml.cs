@@ -33,9 +33,11 @@ namespace CobranzaApp
         {
             try
             {
-                // The selection is not cleared, so tapping the same loan again raises no new
-                // event.
+                // A cleared selection opens nothing; the selection is cleared after the push, so
+                // the same loan can be tapped again.
+                if (e.SelectedItem == null) return;
                 await Navigation.PushAsync(new PagosPage(((Prestamo)e.SelectedItem), cliente));
+                listaListView.SelectedItem = null;
             }catch(Exception ex)
             {
                 await DisplayAlert("Error", ex.Message.ToString(), "Aceptar");

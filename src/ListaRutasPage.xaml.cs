@@ -26,13 +26,16 @@ namespace CobranzaApp
 
         /// <summary>
         /// Opens the edit page for the tapped group; SelectedItem is cast to Ruta, so the list must
-        /// hold only Ruta items.
+        /// hold only Ruta items. A cleared selection opens nothing, and the selection is cleared
+        /// after the push so the same group can be tapped again.
         /// </summary>
         private async void ListaRutas_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
             try
             {
+                if (e.SelectedItem == null) return;
                 await Navigation.PushAsync(new EditRutaPage((Ruta)e.SelectedItem));
+                listaDeRutas.SelectedItem = null;
             }
             catch (Exception ex)
             {

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -21,7 +22,7 @@ namespace CobranzaApp
         private RestConfigInicial _restConfigInicial;
         private RestClientes _restClientes;
         private List<FechasPago> misFechasDePago;
-        private string strMisfechasDePago;
+        private string strMisfechasDePago = string.Empty;
         private string valorPagoParaSMS;
         private Prestamo _prestamo;
         private Cliente _cliente;
@@ -62,10 +63,10 @@ namespace CobranzaApp
             {
                 rptFechasP = await _restFechasPago.obtenerFechasPagoPorIdPrestamo(_prestamo.IdPrestamo);
             }
-            misFechasDePago = rptFechasP.FechasPago;           
+            misFechasDePago = rptFechasP.FechasPago ?? new List<FechasPago>();
             
-            // Only the Fechas string of the last entry survives this loop. An empty list leaves
-            // strMisfechasDePago as it was before.
+            // Only the Fechas string of the last entry survives this loop. A loan with no dates
+            // leaves strMisfechasDePago as it was before, empty at first.
             foreach (FechasPago fechasPago in misFechasDePago)
             {
                 strMisfechasDePago = fechasPago.Fechas;
@@ -147,7 +148,7 @@ namespace CobranzaApp
                     IdPrestamo = Int32.Parse(lblValorIdPrestamo.Text),
                     FechaPago = Convert.ToDateTime(fechaPagoDatePicker.Date),
                     TipoPago = tipoPagoSeleccionado,
-                    ValorPago = Convert.ToDecimal(valorPagoEntry.Text.Replace(".", ",")),
+                    ValorPago = Convert.ToDecimal(valorPagoEntry.Text.Replace(".", ","), Utilidades.Utilidades.FormatoDecimal),
                     NotaPago = notaPago.Text,
                     CodigoUsuarioCreador = (Utilidades.Utilidades.RolLogueado == "Jefe") ? Utilidades.Utilidades.CodUsuarioLogueado : Utilidades.Utilidades.CodigoJefe,
                     IdCobrador = (Utilidades.Utilidades.RolLogueado == "Jefe") ? 0 : Utilidades.Utilidades.IdCobradorLogueado,
@@ -161,14 +162,13 @@ namespace CobranzaApp
                 string mensaje = await _restPagos.CrearPago(pago);
                 valorPagoEntry.Text = string.Empty;
                 await DisplayAlert("Confirmación", mensaje, "Aceptar");
+                // Cleared before calcularValores runs, so its payment loop picks up the newly
+                // created payment as the latest one.
+                ultimoAbono = string.Empty;
                 calcularValores();
-                actualizarSaldoEnCliente();
+                await actualizarSaldoEnCliente();
                 agregarPagoButton.IsEnabled = true;
                 agregarPagoButton.Text = "Realizar pago";
-                // calcularValores is async void and is not awaited. It normally returns at its
-                // first await, so this reset lands before its payment loop reads ultimoAbono. That
-                // lets the loop pick up the newly created payment as the latest one.
-                ultimoAbono = string.Empty;
                 if (Utilidades.Utilidades.TipoLicencia != "pago")
                 {
                     Utilidades.Utilidades.MostrarIntersticial();
@@ -181,7 +181,7 @@ namespace CobranzaApp
                 agregarPagoButton.Text = "Realizar pago";
             }
         }
-        private async void actualizarSaldoEnCliente()
+        private async Task actualizarSaldoEnCliente()
         {
             RestClientes rClientes = _restClientes;
             var clienteId = _cliente.IdCliente;
@@ -191,9 +191,9 @@ namespace CobranzaApp
             foreach (var item in saldos)
             {
                 // Every saldo entry overwrites the previous one, so the last entry wins. An empty
-                // or null miSaldo counts as 0. Dots become commas before Convert.ToDecimal, so
-                // parsing follows the device culture's decimal separator.
-                _cliente.Saldo = (string.IsNullOrEmpty(item.miSaldo)) ? 0 : Convert.ToDecimal(item.miSaldo.Replace(".", ",").Replace(",", ","));
+                // or null miSaldo counts as 0. Dots become commas before Convert.ToDecimal, and
+                // the comma is read as the decimal separator whatever the device culture.
+                _cliente.Saldo = (string.IsNullOrEmpty(item.miSaldo)) ? 0 : Convert.ToDecimal(item.miSaldo.Replace(".", ",").Replace(",", ","), Utilidades.Utilidades.FormatoDecimal);
             }
             await _restClientes.ActualizarCliente(_cliente);
         }
@@ -354,9 +354,9 @@ namespace CobranzaApp
         }
         
         /// <summary>
-        /// Counts espera days forward and skips any Sunday met before each step. Example: Monday
-        /// with espera 2 gives Wednesday, and Sunday with espera 1 gives Tuesday. espera of zero or
-        /// less returns the date unchanged.
+        /// Counts espera days forward and skips a Sunday reached after each step. Example: Monday
+        /// with espera 2 gives Wednesday, and Saturday with espera 1 gives Monday. espera of zero
+        /// or less returns the date unchanged.
         /// </summary>
         DateTime excluirDomingos(int espera, DateTime fechaPrestamo)
         {
@@ -364,11 +364,11 @@ namespace CobranzaApp
             int contadorDiasDomingo = 0;
             while (contadorDiasDomingo < espera)
             {
+                fechaLocal = fechaLocal.AddDays(1);
                 while (fechaLocal.DayOfWeek == DayOfWeek.Sunday)
                 {
                     fechaLocal = fechaLocal.AddDays(1);
                 }
-                fechaLocal = fechaLocal.AddDays(1);
                 contadorDiasDomingo++;
             }
             return fechaLocal;

@@ -57,7 +57,7 @@ namespace CobranzaApp.DAL
         {
             get
             {
-                return String.Format("{0:dd-MM-yyyy hh:mm:ss}", FechaCreacion);
+                return String.Format("{0:dd-MM-yyyy HH:mm:ss}", FechaCreacion);
             }
         }
 

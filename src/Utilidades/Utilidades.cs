@@ -1,5 +1,6 @@
 using CobranzaApp.BLL;
 using System;
+using System.Globalization;
 using Xamarin.Forms;
 
 namespace CobranzaApp.Utilidades
@@ -31,6 +32,12 @@ namespace CobranzaApp.Utilidades
         public static string HabilitaImpresionEstadoCuenta { get; set; }
 
         public static string NombreImpresora { get; set; }
+
+        /// <summary>
+        /// How an amount is read once its dots are turned into commas: ',' is the decimal
+        /// separator whatever the device culture, so "1.5" and "1,5" are both one and a half.
+        /// </summary>
+        public static NumberFormatInfo FormatoDecimal { get; } = new NumberFormatInfo { NumberDecimalSeparator = ",", NumberGroupSeparator = "." };
         
         #region Publicidad
 
@@ -100,28 +107,27 @@ namespace CobranzaApp.Utilidades
         #endregion
 
         /// <summary>
-        /// This moves forward espera days. Before each step, any Sunday is skipped first. For
-        /// example, with espera 2 from a Saturday: Saturday goes to Sunday, then Sunday moves to
-        /// Monday and then to Tuesday. If espera is 0 or negative, fechaPrestamo is returned
-        /// unchanged.
+        /// This moves forward espera days. After each step, a Sunday is skipped. For example,
+        /// with espera 1 from a Saturday: Saturday goes to Sunday, which moves on to Monday. If
+        /// espera is 0 or negative, fechaPrestamo is returned unchanged.
         /// </summary>
         public static DateTime excluirDomingos(int espera, DateTime fechaPrestamo)
         {
             DateTime fechaCobrar = fechaPrestamo;
             for (int i = 0; i < espera; i++)
             {
+                fechaCobrar = fechaCobrar.AddDays(1);
                 while(fechaCobrar.DayOfWeek == DayOfWeek.Sunday)
                 {
                     fechaCobrar = fechaCobrar.AddDays(1);
                 }
-                fechaCobrar = fechaCobrar.AddDays(1);
             }
             return fechaCobrar;
         }
 
         /// <summary>
-        /// This uses the same stepping as excluirDomingos, but the day it skips is Saturday, not
-        /// Sunday. For example, with espera 1 from a Saturday: it moves to Sunday, then to Monday.
+        /// Before each step, a Saturday is first moved to Sunday, so no step ends on a Sunday. For
+        /// example, with espera 1 from a Saturday: it moves to Sunday, then to Monday.
         /// </summary>
         public static DateTime obtenerDiasDePagoSinDomingo(int espera, DateTime fechaPrestamo)
         {

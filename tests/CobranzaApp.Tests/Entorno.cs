@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using CobranzaApp.DAL;
 using CobranzaApp.Host;
@@ -37,11 +40,38 @@ namespace CobranzaApp.Tests
             App = Plataforma.IniciarApp();
         }
 
-        /// <summary>No handler may have thrown on the main thread, nor a page have shown its 'Error' alert.</summary>
+        /// <summary>The 'Error' alerts that a test provokes on purpose.</summary>
+        protected int ErroresEsperados { get; set; }
+
+        /// <summary>No handler may have thrown on the main thread, nor a page have shown an 'Error' alert it was not meant to.</summary>
         public void Dispose()
         {
             Assert.Empty(Plataforma.Hilo.Errores);
-            Assert.DoesNotContain(Alertas, a => a.Titulo == "Error");
+            Assert.Equal(ErroresEsperados, Alertas.Count(a => a.Titulo == "Error"));
+        }
+
+        /// <summary>The steps run as on a device whose culture writes decimals with a dot.</summary>
+        protected static void ConPuntoDecimal(Action pasos)
+        {
+            var cultura = CultureInfo.DefaultThreadCurrentCulture;
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("en-US");
+            try { pasos(); }
+            finally { CultureInfo.DefaultThreadCurrentCulture = cultura; }
+        }
+
+        /// <summary>
+        /// One script of a SAL object that a page holds in a field fails from now on: the network is
+        /// down (nothing listens on that port), or with sinScript the backend lacks the script.
+        /// </summary>
+        protected static void Averiar(object pagina, string campo, string propiedad, bool sinScript = false)
+        {
+            var escucha = new TcpListener(IPAddress.Loopback, 0);
+            escucha.Start();
+            var sinRed = "http://127.0.0.1:" + ((IPEndPoint)escucha.LocalEndpoint).Port + "/";
+            escucha.Stop();
+            var sal = pagina.GetType().GetField(campo, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pagina);
+            sal.GetType().GetProperty(propiedad, BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(sal, (sinScript ? Utilidades.Utilidades.BaseUrlAmbiente : sinRed) + "noExiste.php");
         }
 
         /// <summary>The alerts shown since the test began.</summary>

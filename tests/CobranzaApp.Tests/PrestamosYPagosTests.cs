@@ -185,6 +185,114 @@ namespace CobranzaApp.Tests
         }
 
         [Fact]
+        public void EnUnEquipoConPuntoDecimalLosImportesYSaldosConservanSusDecimales()
+        {
+            var (email, cliente) = ClienteDeSesion();
+            ConPuntoDecimal(() =>
+            {
+                var alta = new PrestamosPage(cliente);
+                Abrir(alta);
+                Escribir(alta, "valorPrestamoEntry", "1000.5");
+                Escribir(alta, "interesEntry", "20");
+                En(() => Control<Picker>(alta, "pickerTipoCobro").SelectedIndex = 1);
+                Pulsar(alta, "agregarButton");
+                Assert.Equal(1000.5m, SaldoGuardado(email, cliente));
+
+                var pagina = Assert.IsType<PagosPage>(Actual);
+                var prestamo = new RestPrestamos().obtenerPrestamosPorIdCliente(cliente.IdCliente.ToString()).Result.Prestamos.Single();
+                En(() => Control<Picker>(pagina, "pickerTipoPago").SelectedIndex = 1);
+                Escribir(pagina, "valorPagoEntry", "400.25");
+                Pulsar(pagina, "agregarPagoButton");
+                Assert.Equal(400.25m, Pagos(prestamo).Single().ValorPago);
+                Assert.Equal(600.25m, SaldoGuardado(email, cliente));
+
+                Pulsar(pagina, "btnListaPagos");
+                var lista = Control<ListView>(Actual, "listViewListaPagos");
+                En(() => lista.SelectedItem = Lista<Pago>(lista)[0]);
+                var edicion = Assert.IsType<EditPagoPage>(Actual);
+                En(() => Control<Picker>(edicion, "pickerTipoPago").SelectedIndex = 1);
+                Escribir(edicion, "valorPagoEntry", "250.5");
+                Pulsar(edicion, "btnActualizarPago");
+                Assert.Equal(750m, SaldoGuardado(email, cliente));
+
+                En(() => Nav.PopAsync());
+                Pulsar(Actual, "btnEditarPrestamo");
+                Escribir(Actual, "valorPrestamoEntry", "1500.5");
+                Pulsar(Actual, "btnActualizarPrestamo");
+                Assert.Equal((1500.5m, 1800.6m), (Releer(prestamo).ValorPrestamo, Releer(prestamo).TotalPagarPrestamo));
+                Assert.Equal(1250m, SaldoGuardado(email, cliente));
+            });
+        }
+
+        [Fact]
+        public void SinFechasDePagoOSinRespuestaDelSaldoLaPaginaDelPrestamoAvisaYSigue()
+        {
+            var (email, cliente) = ClienteDeSesion();
+            var pagina = new PagosPage(NuevoPrestamo(email, cliente, 1000), cliente);
+            Abrir(pagina);
+            Pulsar(pagina, "btnVerFechasPago");
+            Assert.Equal("Fechas de pago", UltimaAlerta.Titulo);
+
+            Averiar(pagina, "_restClientes", "BaseUrlObtenerSaldoDelCliente");
+            En(() => Control<Picker>(pagina, "pickerTipoPago").SelectedIndex = 1);
+            Escribir(pagina, "valorPagoEntry", "100");
+            Pulsar(pagina, "agregarPagoButton");
+            ErroresEsperados = 1;
+            Assert.Equal("Error", UltimaAlerta.Titulo);
+            var boton = Control<Button>(pagina, "agregarPagoButton");
+            Assert.Equal((true, "Realizar pago"), (boton.IsEnabled, boton.Text));
+        }
+
+        [Fact]
+        public void LaListaDePagosIgnoraUnaSeleccionVaciaYSinSaldoLaEdicionAvisaSinCerrarse()
+        {
+            var (email, cliente) = ClienteDeSesion();
+            var prestamo = NuevoPrestamo(email, cliente, 1000);
+            NuevoPago(email, prestamo, "Abono a capital", 100);
+            Abrir(new ListaPagosPage(prestamo, cliente));
+            var listaPagos = Actual;
+            var lista = Control<ListView>(listaPagos, "listViewListaPagos");
+            En(() => lista.SelectedItem = Lista<Pago>(lista)[0]);
+            En(() => Nav.PopAsync());
+            En(() => lista.SelectedItem = null);
+            Assert.Same(listaPagos, Actual);
+
+            En(() => lista.SelectedItem = Lista<Pago>(lista)[0]);
+            var edicion = Assert.IsType<EditPagoPage>(Actual);
+            Averiar(edicion, "_restClientes", "BaseUrlObtenerSaldoDelCliente");
+            En(() => Control<Picker>(edicion, "pickerTipoPago").SelectedIndex = 1);
+            Pulsar(edicion, "btnActualizarPago");
+            Pulsar(edicion, "btnEliminarPago");
+            ErroresEsperados = 2;
+            Assert.Equal(2, Alertas.Count(a => a.Titulo == "Error"));
+            Assert.Same(edicion, Actual);
+            Assert.True(Control<Button>(edicion, "btnEliminarPago").IsEnabled);
+        }
+
+        [Fact]
+        public void EditarUnPrestamoConservaSusCuotasYSusFechasYAvisaSiFallaElSaldo()
+        {
+            var (email, cliente) = ClienteDeSesion();
+            var prestamo = NuevoPrestamo(email, cliente, 1000);
+            prestamo.CantidadCuotasPrestamo = 4;
+            new RestPrestamos().ActualizarPrestamo(prestamo).Wait();
+            Abrir(new PagosPage(Releer(prestamo), cliente));
+            Pulsar(Actual, "btnEditarPrestamo");
+            Pulsar(Actual, "btnActualizarPrestamo");
+            Assert.Equal((4, prestamo.FechaPrestamo.AddDays(28)), (Releer(prestamo).CantidadCuotasPrestamo, Releer(prestamo).FechaVencimiento));
+
+            Pulsar(Actual, "btnEditarPrestamo");
+            var edicion = Actual;
+            Averiar(edicion, "_restFechasPago", "BaseUrlObtenerFechasPagoPorIdPrestamo", sinScript: true);
+            Averiar(edicion, "_restClientes", "BaseUrlObtenerSaldoDelCliente");
+            Escribir(edicion, "valorPrestamoEntry", "1200");
+            Pulsar(edicion, "btnActualizarPrestamo");
+            ErroresEsperados = 1;
+            Assert.Equal((1200m, prestamo.FechaPrestamo.AddDays(28)), (Releer(prestamo).ValorPrestamo, Releer(prestamo).FechaVencimiento));
+            Assert.Equal("Error", UltimaAlerta.Titulo);
+        }
+
+        [Fact]
         public void ElEstadoDeCuentaSeImprimeYSeEnviaPorCorreoSmsYWhatsapp()
         {
             var (email, cliente) = ClienteDeSesion();
