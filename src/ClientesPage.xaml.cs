@@ -188,6 +188,7 @@ namespace CobranzaApp
                 await DisplayAlert("Registro", result, "Aceptar");
 
                 //limpiando campos
+                numDocClienteEntry.Text = string.Empty;
                 nombreClienteEntry.Text = string.Empty;
                 apellidosClienteEntry.Text = string.Empty;
                 // Reset the form for the next entry; the group selection is kept.
@@ -199,9 +200,9 @@ namespace CobranzaApp
 
 
                 // After creation the newest client is taken to be the one with the highest
-                // IdCliente among those of this creator; if the list comes back empty,
-                // FirstOrDefault yields null and that null is passed to PrestamosPage.
-                string codUsuario = Utilidades.Utilidades.CodUsuarioLogueado != null ? Utilidades.Utilidades.CodUsuarioLogueado : Utilidades.Utilidades.CodigoJefe;
+                // IdCliente among those of the code it was stored under; if the list comes back
+                // empty, FirstOrDefault yields null and that null is passed to PrestamosPage.
+                string codUsuario = newCliente.CodigoUsuarioCreador;
                 var allClientes = await _restClientes.obtenerClientesPorCodigoUsuarioCreador(codUsuario);
                 var clientesOrderById = from cliente in allClientes.Clientes
                                         orderby cliente.IdCliente descending

@@ -77,7 +77,7 @@ namespace CobranzaApp
                 int indexItemPickerRuta = 0;
                 bool encontrado = false;
                 // Picks the picker entry whose display name equals the client's group name. The
-                // counter stops at the first match.
+                // counter stops at the first match; with no match nothing is selected.
                 foreach (string nombreRuta in RutaPkr.Items)
                 {
                     if (nombreRuta == cliente.NombreRuta)
@@ -95,7 +95,7 @@ namespace CobranzaApp
                     }
                 }
 
-                RutaPkr.SelectedIndex = indexItemPickerRuta;
+                RutaPkr.SelectedIndex = encontrado ? indexItemPickerRuta : -1;
 
                 // The delete button is already hidden in the layout. Here it is explicitly kept
                 // hidden for the collector role.
@@ -128,9 +128,11 @@ namespace CobranzaApp
                     {
                         miPrestamoActivo = listaPrestamosActivos.First();
                         pagarButton.IsVisible = true;
+                        prestamosClienteButton.IsVisible = false;
                     }
                     else
                     {
+                        pagarButton.IsVisible = false;
                         prestamosClienteButton.IsVisible = true;
                     }
                 }

@@ -64,8 +64,8 @@ namespace CobranzaApp
         {
             nombreRutaEntry.Text = ruta.NombreRuta;
             descripcionRutaEntry.Text = ruta.DescripcionRuta;
-            // i ends as the picker index of the route's collector. A null collector name gives -1,
-            // which clears the picker selection.
+            // i ends as the picker index of the route's collector. A null collector name, or one
+            // not in the list, gives -1, which clears the picker selection.
             int i = 0;
             bool bandera = false;
             foreach (string item in pkrCobrador.Items)
@@ -88,7 +88,7 @@ namespace CobranzaApp
                     break;
                 }
             }
-            pkrCobrador.SelectedIndex = i;
+            pkrCobrador.SelectedIndex = bandera ? i : -1;
 
         }
 

@@ -77,13 +77,14 @@ namespace CobranzaApp
                 if (Utilidades.Utilidades.RolLogueado == "Jefe")
                 {
                     string codUser = Utilidades.Utilidades.CodUsuarioLogueado;
-                    ConfigInicial miConfig = null;
+                    // With no stored settings the defaults apply: every client is listed.
+                    ConfigInicial miConfig = new ConfigInicial { OcultarClientesPago = "N", VerSoloClientesPaganHoy = "N", OcultarClientesSinSaldo = "N" };
 
                     // The query already passes the user code and IdCobrador 0, but the result is
                     // filtered again below.
                     RootObjectConfigInicial config = await _restConfigInicial.obtenerMiConfigInicial(
                         new ConfigInicial { CodigoUsuarioCreador = codUser, IdCobrador = 0 });
-                    List<ConfigInicial> lconfig = config.ConfigInicial;
+                    List<ConfigInicial> lconfig = config.ConfigInicial ?? new List<ConfigInicial>();
                     // If several entries match, the last one wins, because the loop does not
                     // break.
                     foreach (var item in lconfig)
@@ -141,7 +142,7 @@ namespace CobranzaApp
                         // This branch takes the full client list and subtracts the clients that
                         // already have a payment recorded today.
                         RootObjectClientes respuestaConPagosHoy = await _restClientes.ObtenerClientesConPagosHoy(codUser);                        
-                        if (respuestaConPagosHoy.success.Equals(1))
+                        if (respuestaConPagosHoy.success.Equals(1) && respuestaConPagosHoy.Clientes.Count != 0)
                         {
                             // Only IdCliente is used from this reply; other fields are ignored.
                             List<int> idsPorFiltro = respuestaConPagosHoy.Clientes.Select(a => a.IdCliente).ToList();
@@ -269,7 +270,7 @@ namespace CobranzaApp
                         // This branch combines both rules: clients due today, minus those who
                         // already paid today.
                         RootObjectClientes respuestaConPagosHoy = await _restClientes.ObtenerClientesConPagosHoy(codUser);
-                        if (respuestaConPagosHoy.success.Equals(1))
+                        if (respuestaConPagosHoy.success.Equals(1) && respuestaConPagosHoy.Clientes.Count != 0)
                         {
                             List<int> idsPorFiltro = respuestaConPagosHoy.Clientes.Select(a => a.IdCliente).ToList();
                             if (idsPorFiltro.Count != 0)
@@ -314,8 +315,8 @@ namespace CobranzaApp
                         }
                         else
                         {
-                            // If the paid-today request reports no success, the branch falls back
-                            // to everyone due today.
+                            // If the paid-today request reports no success or no clients, the
+                            // branch falls back to everyone due today.
                             RootObjectClientes respuesta = await _restClientes.ObtenerClientesQuePaganHoy(codUser);
                             if (respuesta.success.Equals(1))
                             {
@@ -379,38 +380,47 @@ namespace CobranzaApp
 
         /// <summary>
         /// Search ignores the configuration filters and the route order. It refetches the whole
-        /// client list from the server on every keystroke and shows matches in server order.
+        /// client list from the server on every keystroke and shows matches in server order; a
+        /// failed request is reported in an alert.
         /// </summary>
         private async void buscador_TextChanged(object sender, TextChangedEventArgs e)
         {
-
-            string codUser = Utilidades.Utilidades.CodUsuarioLogueado;
-            // When the search box is cleared, Text can be empty, and an empty keyword matches
-            // every name.
-            string keyword = buscador.Text;
-
-            List<Cliente> listaClientes = new List<Cliente>();
-
-
-            RootObjectClientes respuesta = await _restClientes.obtenerClientesPorCodigoUsuarioCreador(codUser);
-            if (respuesta.success == 1)
+            try
             {
-                // Lower-casing both sides makes the match case-insensitive. It is a substring
-                // match anywhere in the full name, for example "ana" matches "Juana Pérez".
-                foreach (var item in respuesta.Clientes.Where(c => c.NombreCompletoCliente.ToLower().Contains(keyword.ToLower())))
+                string codUser = Utilidades.Utilidades.CodUsuarioLogueado;
+                // When the search box is cleared, Text can be empty, and an empty keyword matches
+                // every name.
+                string keyword = buscador.Text;
+
+                List<Cliente> listaClientes = new List<Cliente>();
+
+
+                RootObjectClientes respuesta = await _restClientes.obtenerClientesPorCodigoUsuarioCreador(codUser);
+                // A reply for an older keyword arrives after the newer one's and is dropped.
+                if (keyword != buscador.Text) return;
+                if (respuesta.success == 1)
                 {
-                    listaClientes.Add(item);
-                }
+                    // Lower-casing both sides makes the match case-insensitive. It is a substring
+                    // match anywhere in the full name, for example "ana" matches "Juana Pérez".
+                    foreach (var item in respuesta.Clientes.Where(c => c.NombreCompletoCliente.ToLower().Contains(keyword.ToLower())))
+                    {
+                        listaClientes.Add(item);
+                    }
 
-                // A new list replaces ItemsSource, discarding whatever OnAppearing set. It is
-                // replaced even when nothing matched, which leaves the list empty.
-                this.listaListView2.ItemsSource = listaClientes;
+                    // A new list replaces ItemsSource, discarding whatever OnAppearing set. It is
+                    // replaced even when nothing matched, which leaves the list empty.
+                    this.listaListView2.ItemsSource = listaClientes;
+                }
+                else
+                {
+                    // This alert depends only on the server reply's success flag, not on whether the
+                    // keyword matched anything.
+                    await DisplayAlert("Alerta!", "No se encontró el cliente que intenta buscar", "Aceptar");
+                }
             }
-            else
+            catch (Exception ex)
             {
-                // This alert depends only on the server reply's success flag, not on whether the
-                // keyword matched anything.
-                await DisplayAlert("Alerta!", "No se encontró el cliente que intenta buscar", "Aceptar");
+                await DisplayAlert("Error", ex.Message.ToString(), "Aceptar");
             }
           
         } 

@@ -88,7 +88,7 @@ namespace CobranzaApp
 					idCobrador = Utilidades.Utilidades.IdCobradorLogueado;
 				}
 
-				ConfigInicial miConfig = new ConfigInicial();
+				ConfigInicial miConfig = new ConfigInicial { OcultarClientesPago = "N", VerSoloClientesPaganHoy = "N", OcultarClientesSinSaldo = "N" };
 				ConfigInicial config = new ConfigInicial
 				{
 					CodigoUsuarioCreador = codUser,
@@ -97,11 +97,11 @@ namespace CobranzaApp
 
 				RootObjectConfigInicial rootObjectConfigInicial = await _restConfigInicial.obtenerMiConfigInicial(config);
 								
-				foreach (var item in rootObjectConfigInicial.ConfigInicial)
+				foreach (var item in rootObjectConfigInicial.ConfigInicial ?? new List<ConfigInicial>())
 				{
 					// Only a config whose creator code and collector id both match is taken, and
 					// if several match, the last one wins. If none matches, miConfig keeps the
-					// freshly constructed instance from above.
+					// defaults from above, which list every client.
 					if (item.CodigoUsuarioCreador.Equals(codUser) && item.IdCobrador == idCobrador)
 					{
 						miConfig = item;
@@ -135,7 +135,7 @@ namespace CobranzaApp
 
 					RootObjectClientes rootObjectClientesConPagosHoy = await _restClientes.ObtenerClientesConPagosHoy(codUser);
 
-					if (rootObjectClientesConPagosHoy.success.Equals(1))
+					if (rootObjectClientesConPagosHoy.success.Equals(1) && rootObjectClientesConPagosHoy.Clientes.Count != 0)
 					{
 						List<int> idsClientesConPagos = rootObjectClientesConPagosHoy.Clientes.Select(a => a.IdCliente).ToList();
 
@@ -212,7 +212,7 @@ namespace CobranzaApp
 
 					RootObjectClientes rootObjectClientesConPagosHoy = await _restClientes.ObtenerClientesConPagosHoy(codUser);
 
-					if (rootObjectClientesConPagosHoy.success.Equals(1))
+					if (rootObjectClientesConPagosHoy.success.Equals(1) && rootObjectClientesConPagosHoy.Clientes.Count != 0)
 					{
 						List<int> idsClientesConPagos = rootObjectClientesConPagosHoy.Clientes.Select(a => a.IdCliente).ToList();
 
@@ -276,29 +276,39 @@ namespace CobranzaApp
 
 		/// <summary>
 		/// Each keystroke fetches the whole route again and matches names without regard to case.
-		/// The hide-paid, due-today and balance settings are not applied to these results.
+		/// The hide-paid, due-today and balance settings are not applied to these results. A failed
+		/// request is reported in an alert.
 		/// </summary>
 		async void buscador_TextChanged(object sender, Xamarin.Forms.TextChangedEventArgs e)
 		{
-			var keyword = buscador.Text;
-			RootObjectClientes rootObjectPorRuta = await _restClientes.obtenerClientesPorIdRuta(IdRuta);
-			if (rootObjectPorRuta.success == 1)
+			try
 			{
-				List<Cliente> ListaC = new List<Cliente>();
-
-				var items = from s in rootObjectPorRuta.Clientes
-									.Where(c => c.NombreCompletoCliente.ToLower().Contains(keyword.ToLower()))
-							select s;
-
-				foreach (var item in items)
+				var keyword = buscador.Text;
+				RootObjectClientes rootObjectPorRuta = await _restClientes.obtenerClientesPorIdRuta(IdRuta);
+				// A reply for an older keyword arrives after the newer one's and is dropped.
+				if (keyword != buscador.Text) return;
+				if (rootObjectPorRuta.success == 1)
 				{
-					ListaC.Add(item);
+					List<Cliente> ListaC = new List<Cliente>();
+
+					var items = from s in rootObjectPorRuta.Clientes
+										.Where(c => c.NombreCompletoCliente.ToLower().Contains(keyword.ToLower()))
+								select s;
+
+					foreach (var item in items)
+					{
+						ListaC.Add(item);
+					}
+					listaClientesPorRuta.ItemsSource = ListaC;
 				}
-				listaClientesPorRuta.ItemsSource = ListaC;
+				else
+				{
+					await DisplayAlert("Alerta!", "No se encontró el cliente que intenta buscar", "Aceptar");
+				}
 			}
-			else
+			catch (Exception ex)
 			{
-				await DisplayAlert("Alerta!", "No se encontró el cliente que intenta buscar", "Aceptar");
+				await DisplayAlert("Error", ex.Message.ToString(), "Aceptar");
 			}
 		}
 

@@ -56,6 +56,8 @@ namespace CobranzaApp.Tests
             Assert.Equal("Grupo actualizado correctamente", UltimaAlerta.Mensaje);
             var rutas = new RestRutas().obtenerRutasPorCodigoUsuarioCreador(email).Result.Rutas;
             Assert.Equal(new[] { "Norte", "Sur" }, rutas.Select(r => r.NombreRuta).OrderBy(n => n));
+            En(() => lista.SelectedItem = null);
+            Assert.IsType<ListaRutasPage>(Actual);
 
             lista = Control<ListView>(Actual, "listaDeRutas");
             En(() => lista.SelectedItem = Lista<Ruta>(lista).Single(r => r.NombreRuta == "Norte"));
@@ -92,6 +94,10 @@ namespace CobranzaApp.Tests
 
             En(() => Control<SearchBar>(pagina, "buscador").Text = "bet");
             Assert.Equal("Beto", Lista<Cliente>(lista).Single().NombresCliente);
+            Averiar(pagina, "_restClientes", "BaseUrlObtenerClientesPorIdRuta");
+            En(() => Control<SearchBar>(pagina, "buscador").Text = "be");
+            ErroresEsperados = 1;
+            Assert.Equal("Error", UltimaAlerta.Titulo);
 
             ConfigurarListado(email, "N", "N", "Y");
             En(() => Nav.PopAsync());
@@ -182,6 +188,16 @@ namespace CobranzaApp.Tests
 
             En(() => Control<SearchBar>(listaClientes, "buscador").Text = "an");
             Assert.Equal("Ana", Lista<Cliente>(lista).Single().NombresCliente);
+
+            En(() => lista.SelectedItem = Lista<Cliente>(lista).Single());
+            Assert.IsType<EditClientePage>(Actual);
+            En(() => Nav.PopAsync());
+            En(() => lista.SelectedItem = null);
+            Assert.IsType<ListaClientesPage>(Actual);
+            Averiar(listaClientes, "_restClientes", "BaseUrlObtenerClientesPorCodigoUsuarioCreador");
+            En(() => Control<SearchBar>(listaClientes, "buscador").Text = "a");
+            ErroresEsperados = 1;
+            Assert.Equal("Error", UltimaAlerta.Titulo);
         }
 
         private EditClientePage AbrirCliente(Cliente cliente)
@@ -236,6 +252,31 @@ namespace CobranzaApp.Tests
         }
 
         [Fact]
+        public void LasFichasNoEligenUnGrupoNiUnCobradorAjenos()
+        {
+            var email = IniciarSesionJefe();
+            NuevaRuta(email, "Norte");
+            NuevaRuta(email, "Sur");
+            var zoe = NuevoCliente(email, NuevaRuta(NuevoEmail(), "Ajena"), "Zoe", 1);
+            var pagina = AbrirCliente(zoe);
+            Assert.Equal(-1, Control<Picker>(pagina, "RutaPkr").SelectedIndex);
+            Pulsar(pagina, "actualizarButton");
+            Assert.Equal("Debe seleccionar una ruta", UltimaAlerta.Mensaje);
+            Assert.Equal(zoe.IdRuta, Clientes(email).Single(c => c.NombresCliente == "Zoe").IdRuta);
+
+            var cobradores = new RestCobradores();
+            cobradores.CrearCobrador(new Cobrador { NombreCobrador = "Rafa", UsuarioApp = "rafa" + email, PasswordApp = "clave1234", CodigoJefe = email }).Wait();
+            var otroJefe = NuevoEmail();
+            cobradores.CrearCobrador(new Cobrador { NombreCobrador = "Ajeno", UsuarioApp = "ajeno" + email, PasswordApp = "clave1234", CodigoJefe = otroJefe }).Wait();
+            var ruta = NuevaRuta(email, "Centro");
+            ruta.IdCobrador = cobradores.obtenerCobradoresPorCodigoJefe(otroJefe).Result.Cobradores.Single().IdCobrador;
+            new RestRutas().ActualizarRuta(ruta).Wait();
+            var edicion = new EditRutaPage(new RestRutas().obtenerRutasPorCodigoUsuarioCreador(email).Result.Rutas.Single(r => r.NombreRuta == "Centro"));
+            Abrir(edicion);
+            Assert.Equal(-1, Control<Picker>(edicion, "pkrCobrador").SelectedIndex);
+        }
+
+        [Fact]
         public void LaFichaLlamaAlClienteYMuestraLosBotonesSegunSusPrestamos()
         {
             var email = IniciarSesionJefe();
@@ -255,11 +296,9 @@ namespace CobranzaApp.Tests
             pagina = AbrirCliente(ana);
             Pulsar(pagina, "pagarButton");
             Assert.IsType<PagosPage>(Actual);
-            En(() => Nav.PopAsync());
 
             prestamos.CrearPrestamo(new Prestamo { IdCliente = ana.IdCliente, FechaPrestamo = DateTime.Today, ValorPrestamo = 50, EstadoPrestamo = 1, CodigoUsuarioCreador = email }).Wait();
             En(() => Nav.PopAsync());
-            pagina = AbrirCliente(ana);
             Assert.False(Control<Button>(pagina, "pagarButton").IsVisible);
             Pulsar(pagina, "prestamosClienteButton");
             Assert.IsType<ListaPrestamosPage>(Actual);
