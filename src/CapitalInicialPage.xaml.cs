@@ -44,13 +44,13 @@ namespace CobranzaApp
                 if (Utilidades.Utilidades.RolLogueado == "Jefe")
                 {
 
-                    // Dots are turned into commas before conversion, so the parsed amount depends
-                    // on the device culture's decimal separator. Text that is not numeric throws
+                    // Dots are turned into commas before conversion, and the comma is read as the
+                    // decimal separator whatever the device culture. Text that is not numeric throws
                     // FormatException, which the catch below reports.
                     CapitalInicial request = new CapitalInicial()
                     {
                         FechaCapitalInicial = DateTime.Now,
-                        ValorCapitalInicial = Convert.ToDecimal(capitalInicialEntry.Text.Replace(".",",")),
+                        ValorCapitalInicial = Convert.ToDecimal(capitalInicialEntry.Text.Replace(".",","), Utilidades.Utilidades.FormatoDecimal),
                         CodigoUsuarioCreador = Utilidades.Utilidades.CodUsuarioLogueado
                     };
 
@@ -100,7 +100,7 @@ namespace CobranzaApp
                     {
                         IdCapitalInicial = capitalInicialActual.IdCapitalInicial,
                         FechaCapitalInicial = capitalInicialActual.FechaCapitalInicial,
-                        ValorCapitalInicial = Convert.ToDecimal(capitalInicialEntry.Text.Replace(".", ",").Replace(",", ","))
+                        ValorCapitalInicial = Convert.ToDecimal(capitalInicialEntry.Text.Replace(".", ",").Replace(",", ","), Utilidades.Utilidades.FormatoDecimal)
                     };
 
                     //Realizar el llamado al webservice

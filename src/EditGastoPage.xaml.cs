@@ -73,9 +73,10 @@ namespace CobranzaApp
             }
             catch (Exception Ex)
             {
-                // Unlike the update handler, this catch does not re-enable the delete button or
-                // restore its text.
+                // As in the update handler, the delete button is given back so the user can retry.
                 await DisplayAlert("Error", Ex.Message.ToString(), "Aceptar");
+                btnEliminarGasto.IsEnabled = true;
+                btnEliminarGasto.Text = "Eliminar gasto";
             }
         }
 
@@ -103,7 +104,7 @@ namespace CobranzaApp
                 {
                     IdGasto = _gasto.IdGasto,
                     FechaGasto = Convert.ToDateTime(fechaGastoDatePicker.Date),
-                    ValorGasto = decimal.Parse(valorGastoEntry.Text.Replace('.', ',')),
+                    ValorGasto = decimal.Parse(valorGastoEntry.Text.Replace('.', ','), Utilidades.Utilidades.FormatoDecimal),
                     DetalleGasto = notaGastoEntry.Text
 
                 };

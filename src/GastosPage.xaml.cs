@@ -80,7 +80,7 @@ namespace CobranzaApp
                 var gasto = new Gasto
                 {
                     DetalleGasto = detalleGastoEntry.Text,
-                    ValorGasto = Convert.ToDecimal(valorGastoEntry.Text.Replace('.', ',')), // Asumiendo que usan comma como separador decimal
+                    ValorGasto = Convert.ToDecimal(valorGastoEntry.Text.Replace('.', ','), Utilidades.Utilidades.FormatoDecimal), // Asumiendo que usan comma como separador decimal
                     FechaGasto = Convert.ToDateTime(fechaGastoDatePicker.Date),
                     CodigoUsuarioCreador = Utilidades.Utilidades.RolLogueado == "Jefe" ? Utilidades.Utilidades.CodUsuarioLogueado : Utilidades.Utilidades.CodigoJefe,
                     IdCobrador = Utilidades.Utilidades.RolLogueado == "Jefe" ? 0 : Utilidades.Utilidades.IdCobradorLogueado

@@ -35,17 +35,17 @@ namespace CobranzaApp
                     valorIngresoCapitalEntry.Focus();
                     return;
                 }
-                // Disable the button before the server call so a second tap cannot send the same
-                // injection twice while the request is pending.
-                btnCrearIngresoCapital.IsEnabled = false;
-                btnCrearIngresoCapital.Text = "Procesando..";
                 // Only the "Jefe" role may record a capital injection.
                 if(Utilidades.Utilidades.RolLogueado == "Jefe")
                 {
+                    // Disable the button before the server call so a second tap cannot send the same
+                    // injection twice while the request is pending.
+                    btnCrearIngresoCapital.IsEnabled = false;
+                    btnCrearIngresoCapital.Text = "Procesando..";
                     var ingreso = new IngresoCapital()
                     {
                         FechaIngresoCapital = Convert.ToDateTime(fechaIngresoCapitalDatePicker.Date),
-                        ValorIngresoCapital = Convert.ToDecimal(valorIngresoCapitalEntry.Text.Replace(".", ",")),
+                        ValorIngresoCapital = Convert.ToDecimal(valorIngresoCapitalEntry.Text.Replace(".", ","), Utilidades.Utilidades.FormatoDecimal),
                         CodigoUsuarioCreador = Utilidades.Utilidades.CodUsuarioLogueado,                        
                     };
                     var crearIngreso = await _restIngresosCapital.CrearIngresoCapital(ingreso);

@@ -4,6 +4,7 @@ using CobranzaApp.Utilidades;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 
 namespace CobranzaApp
@@ -86,13 +87,13 @@ namespace CobranzaApp
                     }
                     else
                     {
-                        MostrarGastos();
+                        await MostrarGastos();
                     }
                    
                 }
                 else
                 {
-                    MostrarGastos();
+                    await MostrarGastos();
                 }
             }
             catch (Exception ex)
@@ -105,9 +106,10 @@ namespace CobranzaApp
 
         /// <summary>
         /// Fills the list for the current role and picker choice, with the highest IdGasto first.
-        /// The refresh indicator is turned on at the start and off at the end.
+        /// The refresh indicator is turned on at the start and off at the end; on a failure the
+        /// caller's catch turns it off.
         /// </summary>
-        private async void MostrarGastos()
+        private async Task MostrarGastos()
         {
             listViewlistaGastos.IsRefreshing = true;
             if (Utilidades.Utilidades.RolLogueado == "Jefe") // Si es jefe
@@ -128,6 +130,7 @@ namespace CobranzaApp
                         }
                         else
                         {
+                            listViewlistaGastos.ItemsSource = null;
                             await DisplayAlert("Alerta!", "No tiene gastos registrados como jefe", "Aceptar");
                         }
                     }
@@ -213,10 +216,11 @@ namespace CobranzaApp
         {
             try
             {
-                MostrarGastos();
+                await MostrarGastos();
             }
             catch (Exception ex)
             {
+                listViewlistaGastos.IsRefreshing = false;
                 await DisplayAlert("Error", ex.Message.ToString(), "Aceptar");
             }
         }

@@ -57,7 +57,7 @@ namespace CobranzaApp
                             var baseInicial = new Base()
                             {
                                 IdBase = baseObtenida.Bases.First().IdBase,
-                                ValorBase = Convert.ToDecimal(baseInicialEntry.Text.Replace(".", ",")),
+                                ValorBase = Convert.ToDecimal(baseInicialEntry.Text.Replace(".", ","), Utilidades.Utilidades.FormatoDecimal),
                                 FechaBase = baseObtenida.Bases.First().FechaBase,
                             };
                             var res = await _restBases.ActualizarBase(baseInicial);
@@ -78,7 +78,7 @@ namespace CobranzaApp
                             var baseCobradorInicial = new Base()
                             {
                                 IdBase = baseCobradorObtenida.Bases.First().IdBase,
-                                ValorBase = Convert.ToDecimal(baseInicialEntry.Text.Replace(".", ",")),
+                                ValorBase = Convert.ToDecimal(baseInicialEntry.Text.Replace(".", ","), Utilidades.Utilidades.FormatoDecimal),
                                 FechaBase = baseCobradorObtenida.Bases.First().FechaBase,
                             };
                             var res = await _restBases.ActualizarBase(baseCobradorInicial);
@@ -108,7 +108,7 @@ namespace CobranzaApp
                         var baseInicial = new Base()
                         {
                             IdBase = baseObtenida.Bases.First().IdBase,
-                            ValorBase = Convert.ToDecimal(baseInicialEntry.Text.Replace(".", ",")),
+                            ValorBase = Convert.ToDecimal(baseInicialEntry.Text.Replace(".", ","), Utilidades.Utilidades.FormatoDecimal),
                             FechaBase = baseObtenida.Bases.First().FechaBase,
                         };
                         var res = await _restBases.ActualizarBase(baseInicial);
@@ -154,7 +154,7 @@ namespace CobranzaApp
 
                             Base crearBase = new Base()
                             {
-                                ValorBase = Convert.ToDecimal(baseInicialEntry.Text.Replace(".", ",")),
+                                ValorBase = Convert.ToDecimal(baseInicialEntry.Text.Replace(".", ","), Utilidades.Utilidades.FormatoDecimal),
                                 FechaBase = DateTime.MinValue,
                                 CodigoUsuarioCreador = Utilidades.Utilidades.CodUsuarioLogueado,
                                 IdCobrador = 0
@@ -172,7 +172,7 @@ namespace CobranzaApp
                         {
                             Base crearBase = new Base()
                             {
-                                ValorBase = Convert.ToDecimal(baseInicialEntry.Text.Replace(".", ",")),
+                                ValorBase = Convert.ToDecimal(baseInicialEntry.Text.Replace(".", ","), Utilidades.Utilidades.FormatoDecimal),
                                 FechaBase = DateTime.MinValue,
                                 CodigoUsuarioCreador = Utilidades.Utilidades.CodUsuarioLogueado,
                                 IdCobrador = misCobradores[pkrCobradores.SelectedIndex].IdCobrador
@@ -192,7 +192,7 @@ namespace CobranzaApp
                     {
                         Base crearBase = new Base()
                         {
-                            ValorBase = Convert.ToDecimal(baseInicialEntry.Text.Replace(".", ",")),
+                            ValorBase = Convert.ToDecimal(baseInicialEntry.Text.Replace(".", ","), Utilidades.Utilidades.FormatoDecimal),
                             FechaBase = DateTime.MinValue,
                             CodigoUsuarioCreador = Utilidades.Utilidades.CodigoJefe,
                             IdCobrador = Utilidades.Utilidades.IdCobradorLogueado
@@ -278,6 +278,10 @@ namespace CobranzaApp
                     {
                         lblBaseInicial.Text = "Debe ingresar el valor de su caja inicial";
                     }
+
+                    // With collectors, OnAppearing hides both buttons and the picker's selection
+                    // decides them; a load that ends after it leaves them alone.
+                    if (misCobradores != null) return;
 
                     // Which button is shown depends on the label text. Changing the wording at 297
                     // or 352 without changing it here would always show the create button.

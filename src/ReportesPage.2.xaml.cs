@@ -186,7 +186,8 @@ namespace CobranzaApp
             List<Base> listaBases = new List<Base>();
             Base ultimaBase = new Base();
             RootObjectBases misBases = await _restBases.ObtenerBasesPorCodigoUsuarioCreador(codigoUsuario);
-            if (misBases.success == 1)
+            // Closings only of his collectors count as none of the boss's own.
+            if (misBases.success == 1 && misBases.Bases.Any(a => a.IdCobrador == 0))
             {
                 // Only entries with IdCobrador 0 are kept, which are the boss's own closings. The
                 // highest IdBase among them is taken as the most recent.
@@ -194,7 +195,6 @@ namespace CobranzaApp
                 {
                     listaBases.Add(a);
                 }
-                // First() throws when the boss has bases but none with IdCobrador 0.
                 ultimaBase = listaBases.OrderByDescending(b => b.IdBase).First();
                 SLTextoBase.IsVisible = true;
 

@@ -203,7 +203,7 @@ namespace CobranzaApp
 									_rootpagos1 = await _restPagos.ObtenerPagosPorFechaYCodigoUsuarioCreador(codUser, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));
 
 									////validación si todo si está bien en la consulta
-									int valid4 = rptPagos.success;
+									int valid4 = _rootpagos1.success;
 									if (valid4.Equals(1))
 									{
 										#region existe y entra por aquí

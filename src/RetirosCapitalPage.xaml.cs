@@ -31,16 +31,16 @@ namespace CobranzaApp
                     return;
                 }
 
-                // The button is disabled while the request runs so repeated taps do not send
-                // duplicate withdrawals. It is re-enabled on success and in the catch.
-                btnCrearRetiroCapital.IsEnabled = false;
-                btnCrearRetiroCapital.Text = "Procesando..";
                 if (Utilidades.Utilidades.RolLogueado == "Jefe")
                 {
+                    // The button is disabled while the request runs so repeated taps do not send
+                    // duplicate withdrawals. It is re-enabled on success and in the catch.
+                    btnCrearRetiroCapital.IsEnabled = false;
+                    btnCrearRetiroCapital.Text = "Procesando..";
                     RetiroCapital retiroCapital = new RetiroCapital()
                     {
                         FechaRetiroCapital = Convert.ToDateTime(fechaRetiroCapitalDatePicker.Date),
-                        ValorRetiroCapital = Convert.ToDecimal(valorRetiroCapitalEntry.Text.Replace(".", ",")),
+                        ValorRetiroCapital = Convert.ToDecimal(valorRetiroCapitalEntry.Text.Replace(".", ","), Utilidades.Utilidades.FormatoDecimal),
                         CodigoUsuarioCreador = Utilidades.Utilidades.CodUsuarioLogueado
                     };
                     var mensaje = await _restRetirosCapital.CrearRetiroCapital(retiroCapital);

@@ -60,6 +60,58 @@ namespace CobranzaApp.Tests
         }
 
         [Fact]
+        public void LaListaDeGastosAvisaSiFallaLaConsultaDelCobradorElegido()
+        {
+            var email = IniciarSesionJefe();
+            new RestCobradores().CrearCobrador(new Cobrador { NombreCobrador = "Rafa", UsuarioApp = "rafa" + email, PasswordApp = "clave1234", CodigoJefe = email }).Wait();
+            var pagina = new ListaGastosPage();
+            Abrir(pagina);
+            Averiar(pagina, "_restGastos", "BaseUrlObtenerGastosPorIdCobrador");
+            En(() => Control<Picker>(pagina, "pkrCobradores").SelectedIndex = 1);
+            ErroresEsperados = 1;
+            Assert.Equal("Error", UltimaAlerta.Titulo);
+            Assert.False(Control<ListView>(pagina, "listViewlistaGastos").IsRefreshing);
+        }
+
+        [Fact]
+        public void EnUnEquipoConPuntoDecimalLosGastosYElCapitalConservanSusDecimales()
+        {
+            var email = IniciarSesionJefe();
+            ConPuntoDecimal(() =>
+            {
+                var pagina = DesdeElMenu("Mi Capital inicial");
+                Escribir(pagina, "capitalInicialEntry", "5000.5");
+                Pulsar(pagina, "btnGuardarCapitalInicial");
+                Assert.Equal(5000.5m, new RestCapitalInicial().ObtenerCapitalInicial(email).Result.CapitalInicial.Single().ValorCapitalInicial);
+                Escribir(pagina, "capitalInicialEntry", "7000.25");
+                Pulsar(pagina, "btnActualizarCapitalInicial");
+                Assert.Equal(7000.25m, new RestCapitalInicial().ObtenerCapitalInicial(email).Result.CapitalInicial.Single().ValorCapitalInicial);
+                En(() => Nav.PopAsync());
+
+                Escribir(pagina = DesdeElMenu("Registrar ingreso a capital"), "valorIngresoCapitalEntry", "100.5");
+                Pulsar(pagina, "btnCrearIngresoCapital");
+                Assert.Equal(100.5m, new RestIngresosCapital().ObtenerIngresosCapital(email).Result.IngresosCapital.Single().ValorIngresoCapital);
+                En(() => Nav.PopAsync());
+                Escribir(pagina = DesdeElMenu("Registrar retiro de capital"), "valorRetiroCapitalEntry", "40.75");
+                Pulsar(pagina, "btnCrearRetiroCapital");
+                Assert.Equal(40.75m, new RestRetirosCapital().ObtenerRetirosCapital(email).Result.RetirosCapital.Single().ValorRetiroCapital);
+                En(() => Nav.PopAsync());
+
+                pagina = DesdeElMenu("Mis gastos");
+                Escribir(pagina, "detalleGastoEntry", "Gasolina");
+                Escribir(pagina, "valorGastoEntry", "20.5");
+                Pulsar(pagina, "btnAgregarGasto");
+                Assert.Equal(20.5m, Gastos(email).Single().ValorGasto);
+                Pulsar(pagina, "btnVerGastos");
+                var lista = Control<ListView>(Actual, "listViewlistaGastos");
+                En(() => lista.SelectedItem = Lista<Gasto>(lista).Single());
+                Escribir(Actual, "valorGastoEntry", "25.75");
+                Pulsar(Actual, "btnActualizarGasto");
+                Assert.Equal(25.75m, Gastos(email).Single().ValorGasto);
+            });
+        }
+
+        [Fact]
         public void ElCapitalInicialSePideSeGuardaYSeActualiza()
         {
             var email = IniciarSesionJefe();

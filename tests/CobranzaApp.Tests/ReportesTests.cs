@@ -60,6 +60,14 @@ namespace CobranzaApp.Tests
         }
 
         [Fact]
+        public void SinCierresPropiosLaCajaDelJefeNoSeMuestra()
+        {
+            var email = IniciarSesionJefe();
+            new RestBases().CrearBase(new Base { ValorBase = 500, FechaBase = DateTime.MinValue, CodigoUsuarioCreador = email, IdCobrador = 99 }).Wait();
+            Assert.False(Control<StackLayout>(AbrirReportes(Desde, Hasta), "SLTextoBase").IsVisible);
+        }
+
+        [Fact]
         public void CerrarCajaGuardaLaNuevaCajaYNoRepiteElCierre()
         {
             var email = JefeConMovimientos();
