@@ -39,9 +39,8 @@ namespace CobranzaApp
                 base.OnAppearing();
 
                 var devices = DependencyService.Get<IBlueToothService>().GetDeviceList();
-                // The printer picker is filled only when more than one device is listed, so with
-                // exactly one device its ItemsSource stays unset.
-                if (devices.Count > 1)
+                // The printer picker is filled whenever a device is listed, even a single one.
+                if (devices.Count > 0)
                 {
                     pkrImpresoras.ItemsSource = devices.ToList();
                     pkrImpresoras.IsVisible = true;
@@ -103,8 +102,8 @@ namespace CobranzaApp
             try
             {
                 // The button is disabled so a second tap cannot send a duplicate update while the
-                // first is pending. It is not re-enabled here; leaving the page by navigation ends
-                // the flow.
+                // first is pending. On success leaving the page by navigation ends the flow; the
+                // error path re-enables it.
                 btnGuardarCambios.IsEnabled = false;
                 btnGuardarCambios.Text = "Procesando..";
 
@@ -134,6 +133,8 @@ namespace CobranzaApp
             catch (Exception ex)
             {
                 await DisplayAlert("Error", ex.Message.ToString(), "Aceptar");
+                btnGuardarCambios.IsEnabled = true;
+                btnGuardarCambios.Text = "Guardar";
             }
         }
 

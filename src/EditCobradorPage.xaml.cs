@@ -131,6 +131,8 @@ namespace CobranzaApp
             catch (Exception ex)
             {
                 await DisplayAlert("Error", ex.Message.ToString(), "Aceptar");
+                btnActualizarCobrador.IsEnabled = true;
+                btnActualizarCobrador.Text = "Actualizar datos del cobrador";
             }
         }
     }

@@ -91,8 +91,8 @@ namespace CobranzaApp
                     return;
                 }
                 // Awaited before any screen change, so if the update throws, the catch shows the
-                // error and the fields keep their text and the page stays open. The button then
-                // stays disabled with "Procesando..".
+                // error and the fields keep their text and the page stays open. The button is then
+                // given back.
                 await _restUsuarios.ActualizarUsuario(usuario);
                 await DisplayAlert("Cambio de contraseña!", "Su contraseña ha sido cambiada correctamente, por favor recuerde que su nueva contraseña es: "+usuario.Password, "Aceptar");
                 ContrasenaJefeEntry.Text = string.Empty;
@@ -104,6 +104,8 @@ namespace CobranzaApp
             catch (Exception ex)
             {
                 await DisplayAlert("Error", ex.Message.ToString(), "Aceptar");
+                btnActualizarContrasena.IsEnabled = true;
+                btnActualizarContrasena.Text = "ACTUALIZAR";
             }
         }
     }

@@ -192,7 +192,7 @@ namespace CobranzaApp
 
             var stackL = new StackLayout
             {
-                Orientation = StackOrientation.Horizontal,
+                Orientation = StackOrientation.Vertical,
 
                 Children = {
                     stkIdCobrador,

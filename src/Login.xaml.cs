@@ -4,6 +4,7 @@ using CobranzaApp.Utilidades;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -69,7 +70,7 @@ namespace CobranzaApp
                             if (item.FechaServidor <= item.FechaCorte)
                             {
                                 mostrarMensajeUsuario = false;
-                                ProcesarLoginJefe(item); continue;
+                                await ProcesarLoginJefe(item); continue;
                             }
                             else
                             {
@@ -105,7 +106,7 @@ namespace CobranzaApp
             }
         }
 
-        private async void ProcesarLoginJefe(Usuario item)
+        private async Task ProcesarLoginJefe(Usuario item)
         {
             //VALIDAR SI HAY DATOS EN LA TABLA CONFIG INICIAL Y SI NO HAYA DATOS O NO EXISTA ESTA CONFIGINICIAL, VAMOS A GUARDAR UNA CONFIGURACION POR DEFECTO.
 

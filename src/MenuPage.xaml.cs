@@ -20,13 +20,13 @@ namespace CobranzaApp
             try
             {
                 base.OnAppearing();
-                // Collectors do not see the clients tab. Rechecked on every appearance, so a role
-                // change while this page sits on the stack applies when it shows again.
+                // Collectors do not see the clients tab: it is taken out of the tabs. Rechecked on
+                // every appearance, so a role change to collector applies when it shows again.
                 if (Utilidades.Utilidades.RolLogueado == "Cobrador")
                 {
                     // The comparison is exact and case-sensitive; any other role text, including
                     // null, keeps the tab visible.
-                    pageListaClientesMenu.IsVisible = false;
+                    Children.Remove(pageListaClientesMenu);
                 }
             }
             catch (Exception ex)

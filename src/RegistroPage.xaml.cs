@@ -123,7 +123,7 @@ namespace CobranzaApp
 							return;
 						}
 						
-						if (per.NombreUsuario.Equals(UsuarioEntry.Text))
+						if (per.NombreUsuario.Equals(UsuarioEntry.Text.TrimEnd(' ')))
 						{
 							await this.DisplayAlert("Alerta!", "El usuario " + UsuarioEntry.Text + " no está disponible, por favor intente con otro nombre de usuario.", "Aceptar");
 							btnRegistrar.IsEnabled = true;
@@ -163,6 +163,8 @@ namespace CobranzaApp
 			catch (Exception ex)
 			{
 				await this.DisplayAlert("Error", ex.Message.ToString(), "Aceptar");
+				btnRegistrar.IsEnabled = true;
+				btnRegistrar.Text = "REGISTRAR USUARIO";
 			}
 		}
 	}

@@ -143,7 +143,7 @@ namespace CobranzaApp.Tests
         {
             var login = (Login)((NavigationPage)App.MainPage).RootPage;
             var metodo = typeof(Login).GetMethod("ProcesarLoginJefe", BindingFlags.Instance | BindingFlags.NonPublic);
-            En(() => metodo.Invoke(login, new object[] { delServidor }));
+            En(async () => await (System.Threading.Tasks.Task)metodo.Invoke(login, new object[] { delServidor }));
         }
 
         /// <summary>A new boss's session, started by ProcesarLoginJefe; returns his e-mail.</summary>

@@ -219,9 +219,18 @@ namespace CobranzaApp.Tests
             var lista = Control<ListView>(Assert.IsType<ListaCobradoresPage>(Actual), "listaDeCobradores");
             var pedro = Lista<Cobrador>(lista).Single();
             Assert.Equal(("Pedro", usuario, "Y", 10, email), (pedro.NombreCobrador, pedro.UsuarioApp, pedro.TieneAcceso, pedro.PorcentajeComision, pedro.CodigoJefe));
+            StackLayout fila = null;
+            En(() => fila = (StackLayout)((ViewCell)lista.ItemTemplate.CreateContent()).View);
+            Assert.Equal(StackOrientation.Vertical, fila.Orientation);
 
             En(() => lista.SelectedItem = pedro);
             var edicion = Assert.IsType<EditCobradorPage>(Actual);
+            Escribir(edicion, "porcentajeComisionEntry", "diez");
+            Pulsar(edicion, "btnActualizarCobrador");
+            ErroresEsperados = 1;
+            var actualizar = Control<Button>(edicion, "btnActualizarCobrador");
+            Assert.Equal((true, "Actualizar datos del cobrador"), (actualizar.IsEnabled, actualizar.Text));
+            Escribir(edicion, "porcentajeComisionEntry", "10");
             Escribir(edicion, "nombreCobradorEntry", "Pedro Gil");
             En(() => Control<Switch>(edicion, "switchTieneAcceso").IsToggled = false);
             Pulsar(edicion, "btnActualizarCobrador");

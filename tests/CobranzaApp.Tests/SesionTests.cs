@@ -76,6 +76,8 @@ namespace CobranzaApp.Tests
             Assert.StartsWith("Ya existe un usuario registrado con el correo " + existente.Email, UltimaAlerta.Mensaje);
             Llenar(existente.NombreUsuario, "clave1234", "clave1234", email, email);
             Assert.Equal("El usuario " + existente.NombreUsuario + " no está disponible, por favor intente con otro nombre de usuario.", UltimaAlerta.Mensaje);
+            Llenar(existente.NombreUsuario + "  ", "clave1234", "clave1234", email, email);
+            Assert.Contains(" no está disponible", UltimaAlerta.Mensaje);
 
             var nombre = "n" + email.Substring(1, 10);
             Llenar(nombre, "clave1234", "clave1234", email, email);
@@ -86,6 +88,15 @@ namespace CobranzaApp.Tests
             Assert.Equal("clave1234", guardado.Password);
             Assert.Equal("gratis", guardado.TipoLicencia);
             Assert.IsType<Login>(Actual);
+
+            Pulsar(Actual, "RegistroBtn");
+            registro = Actual;
+            Averiar(registro, "_client", "BaseUrlObtenerUsuarios");
+            email = NuevoEmail();
+            Llenar("n" + email.Substring(1, 10), "clave1234", "clave1234", email, email);
+            ErroresEsperados = 1;
+            var boton = Control<Button>(registro, "btnRegistrar");
+            Assert.Equal((true, "REGISTRAR USUARIO"), (boton.IsEnabled, boton.Text));
         }
 
         [Fact]
@@ -230,6 +241,15 @@ namespace CobranzaApp.Tests
             Utilidades.Utilidades.NombreImpresora = "Seleccione una impresora...";
             ProcesarLoginJefe(usuario);
             Assert.Equal(("Y", "Impresora 2"), (Utilidades.Utilidades.HabilitaImpresionEstadoCuenta, Utilidades.Utilidades.NombreImpresora));
+
+            var impresorasAntes = Environment.GetEnvironmentVariable("COBRAPP_IMPRESORAS");
+            Environment.SetEnvironmentVariable("COBRAPP_IMPRESORAS", "Impresora 1");
+            try
+            {
+                Pulsar(Menu(Actual.Parent as Page, "Configuraciones"));
+                Assert.Equal(new[] { "Impresora 1" }, Control<Picker>(Actual, "pkrImpresoras").ItemsSource.Cast<string>());
+            }
+            finally { Environment.SetEnvironmentVariable("COBRAPP_IMPRESORAS", impresorasAntes); }
         }
     }
 }
