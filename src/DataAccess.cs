@@ -63,7 +63,7 @@ namespace CobranzaApp
         public ClientesDTO GetCliente(int IdCliente)
         {
             // Returns null when no customer has that id.
-            return connection.Table<ClientesDTO>().FirstOrDefault(connection => connection.IdCliente == IdCliente);
+            return connection.Table<ClientesDTO>().FirstOrDefault(c => c.IdCliente == IdCliente);
            
         }
 
@@ -124,7 +124,7 @@ namespace CobranzaApp
         public PrestamosDTO GetPrestamo(int IdPrestamo)
         {
 
-            return connection.Table<PrestamosDTO>().FirstOrDefault(connection => connection.IdPrestamo == IdPrestamo);
+            return connection.Table<PrestamosDTO>().FirstOrDefault(c => c.IdPrestamo == IdPrestamo);
         }
 
         //Getting Prestamos
@@ -190,7 +190,7 @@ namespace CobranzaApp
         public GastosDTO GetGasto(int IdGasto)
         {
 
-            return connection.Table<GastosDTO>().FirstOrDefault(connection => connection.IdGasto == IdGasto);
+            return connection.Table<GastosDTO>().FirstOrDefault(c => c.IdGasto == IdGasto);
         }
 
         //Getting Gastos
@@ -222,7 +222,7 @@ namespace CobranzaApp
         //Getting Base
         public BasesDTO GetBase(int IdBase)
         {
-            return connection.Table<BasesDTO>().FirstOrDefault(connection => connection.IdBase == IdBase);
+            return connection.Table<BasesDTO>().FirstOrDefault(c => c.IdBase == IdBase);
         }
 
         //Getting Bases

@@ -116,7 +116,6 @@ namespace CobranzaApp
             Utilidades.Utilidades.NombreUsuario = item.NombreUsuario;
 
             string codUser = Utilidades.Utilidades.CodUsuarioLogueado;
-            ConfigInicial miConfigInicial = new ConfigInicial();
             ConfigInicial cifg = new ConfigInicial { CodigoUsuarioCreador = codUser, IdCobrador = 0 };
             var ConfigIni = await _clientConfigInicial.obtenerMiConfigInicial(cifg);
             if (ConfigIni.success.Equals(0))

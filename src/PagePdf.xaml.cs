@@ -21,9 +21,9 @@ namespace CobranzaApp
 			try
 			{
 				base.OnAppearing ();
-				string test = "http://203.0.113.10/pdf/reporte.php?IdPago=" + 1945;
+				string urlReporte = "http://203.0.113.10/pdf/reporte.php?IdPago=" + 1945;
 				// The receipt address becomes the viewer's url parameter; the viewer renders it.
-				PdfView.Source = "http://drive.google.com/viewerng/viewer?embedded=true&url=" + test;
+				PdfView.Source = "http://drive.google.com/viewerng/viewer?embedded=true&url=" + urlReporte;
 			}
 			catch (Exception ex)
 			{
