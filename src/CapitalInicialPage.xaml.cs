@@ -100,7 +100,7 @@ namespace CobranzaApp
                     {
                         IdCapitalInicial = capitalInicialActual.IdCapitalInicial,
                         FechaCapitalInicial = capitalInicialActual.FechaCapitalInicial,
-                        ValorCapitalInicial = Convert.ToDecimal(capitalInicialEntry.Text.Replace(".", ",").Replace(",", ","), Utilidades.Utilidades.FormatoDecimal)
+                        ValorCapitalInicial = Convert.ToDecimal(capitalInicialEntry.Text.Replace(".", ","), Utilidades.Utilidades.FormatoDecimal)
                     };
 
                     //Realizar el llamado al webservice

@@ -246,9 +246,8 @@ namespace CobranzaApp
                     var baseObtenida = new Base();
 
                     var resCapital = await _restBases.ObtenerBasesPorCodigoUsuarioCreador(codJefe);
-                    var success = resCapital.success;
 
-                    if (success.Equals(1))
+                    if (resCapital.success.Equals(1))
                     {
                         // The boss's own boxes are those with IdCobrador 0. Boxes he created for
                         // his collectors share his creator code and are filtered out.
@@ -313,9 +312,8 @@ namespace CobranzaApp
                     var baseObtenida = new Base();
 
                     var resCapital = await _restBases.ObtenerBasesPorIdCobrador(idCobrador);
-                    var success = resCapital.success;
 
-                    if (success.Equals(1))
+                    if (resCapital.success.Equals(1))
                     {
                         foreach (var item in resCapital.Bases)
                         {
@@ -418,8 +416,7 @@ namespace CobranzaApp
                         baseInicialEntry.IsVisible = true;
 
                         var basesCobradores = await _restBases.ObtenerBasesPorCodigoUsuarioCreador(codUser);
-                        var success = basesCobradores.success;
-                        if (success.Equals(1))
+                        if (basesCobradores.success.Equals(1))
                         {
                             listaBases.ItemsSource = basesCobradores.Bases.Where(a => a.IdCobrador == 0);
                             baseInicialEntry.Placeholder = "Valor para modificar última caja";
@@ -443,9 +440,8 @@ namespace CobranzaApp
                     pkrCobradores.IsVisible = false;
                     var idCobrador = Utilidades.Utilidades.IdCobradorLogueado;
                     var res = await _restBases.ObtenerBasesPorIdCobrador(idCobrador);
-                    var success = res.success;
 
-                    if (success.Equals(1))
+                    if (res.success.Equals(1))
                     {
                         listaBases.ItemsSource = res.Bases;
                     }

@@ -121,12 +121,10 @@ namespace CobranzaApp
 						{
 							//jefe
 							#region aqui consulta por el id cobrador de la base
-							#region 47
 							DAL.RootObjectBases _rootbases = new DAL.RootObjectBases();
 							_rootbases = await _restBases.ObtenerBasesPorCodigoUsuarioCreador(codUser);
 
-							int valid0 = _rootbases.success;
-							if (valid0.Equals(1))
+							if (_rootbases.success.Equals(1))
 							{
 								#region existe y entra por aquí
 								List<DAL.Base> lstBaseEncuentra = new List<DAL.Base>();
@@ -151,8 +149,7 @@ namespace CobranzaApp
 									DAL.RootObjectPrestamos _rootPrestamos = new DAL.RootObjectPrestamos();
 									_rootPrestamos = await _restPrestamos.ObtenerPrestamosPorFechasYCodigoUsuarioCreador(codUser, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));
 
-									int valid1 = _rootPrestamos.success;
-									if (valid1.Equals(1))
+									if (_rootPrestamos.success.Equals(1))
 									{
 										#region existe y entra por aquí
 										decimal _totalPrestamos = 0;
@@ -182,8 +179,7 @@ namespace CobranzaApp
 									DAL.RootObjectPagos rptPagos = new DAL.RootObjectPagos();
 									rptPagos = await _restPagos.ObtenerPagosPorFechaYCodigoUsuarioCreador(codUser,fechaDesde.Date.ToString("yyyy-MM-dd"),fechaHasta.Date.ToString("yyyy-MM-dd"));
 
-									int valid2 = rptPagos.success;
-									if (valid2.Equals(1))
+									if (rptPagos.success.Equals(1))
 									{
 										#region existe y entra por aquí
 										decimal _totalPagos = 0;
@@ -199,12 +195,11 @@ namespace CobranzaApp
 									#endregion
 
 									#region 3. Suma el total de los pagos con tipo pago = "Pago de interés" (lista de pagos por id cobrador, código usuario_creador y estado = 'Activo') y los separa por fechas seleccionadas
-									DAL.RootObjectPagos _rootpagos1 = new DAL.RootObjectPagos();
-									_rootpagos1 = await _restPagos.ObtenerPagosPorFechaYCodigoUsuarioCreador(codUser, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));
+									DAL.RootObjectPagos _rootPagosInteres = new DAL.RootObjectPagos();
+									_rootPagosInteres = await _restPagos.ObtenerPagosPorFechaYCodigoUsuarioCreador(codUser, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));
 
 									////validación si todo si está bien en la consulta
-									int valid4 = _rootpagos1.success;
-									if (valid4.Equals(1))
+									if (_rootPagosInteres.success.Equals(1))
 									{
 										#region existe y entra por aquí
 										decimal _totalPagadoInteres = 0;
@@ -212,7 +207,7 @@ namespace CobranzaApp
 										// the accent, are counted. Any other spelling is left out
 										// of the interest total but still counts in the overall
 										// payments total.
-										_totalPagadoInteres = _rootpagos1.Pagos.Where(a => a.IdCobrador == 0 && a.TipoPago == "Pago de interés").Select(c => c.ValorPago).Sum();
+										_totalPagadoInteres = _rootPagosInteres.Pagos.Where(a => a.IdCobrador == 0 && a.TipoPago == "Pago de interés").Select(c => c.ValorPago).Sum();
 
 										lblTotalPagadoAInteres.Text = string.Format("{0:n}", _totalPagadoInteres);
 										#endregion
@@ -224,19 +219,18 @@ namespace CobranzaApp
 									#endregion
 
 									#region 4. Suma el total de los pagos con tipo pago = "Abono a capital" (lista de pagos por id cobrador, código usuario_creador y estado = 'Activo') y los separa por fechas seleccionadas
-									DAL.RootObjectPagos _rootpagos2 = new DAL.RootObjectPagos();
-									_rootpagos2 = await _restPagos.ObtenerPagosPorFechaYCodigoUsuarioCreador(codUser, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));
+									DAL.RootObjectPagos _rootPagosCapital = new DAL.RootObjectPagos();
+									_rootPagosCapital = await _restPagos.ObtenerPagosPorFechaYCodigoUsuarioCreador(codUser, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));
 
 									////validación si todo si está bien en la consulta
-									int valid5 = _rootpagos2.success;
-									if (valid5.Equals(1))
+									if (_rootPagosCapital.success.Equals(1))
 									{
 										#region existe y entra por aquí
 										decimal _totalPagadoCapital = 0;
 										// Capital payments are matched by exact type text.
 										// Interest plus capital can be less than total payments if
 										// other payment types exist.
-										_totalPagadoCapital = _rootpagos2.Pagos.Where(a => a.IdCobrador == 0 && a.TipoPago == "Abono a capital").Select(c => c.ValorPago).Sum();
+										_totalPagadoCapital = _rootPagosCapital.Pagos.Where(a => a.IdCobrador == 0 && a.TipoPago == "Abono a capital").Select(c => c.ValorPago).Sum();
 
 										lblTotalPagadoACapital.Text = string.Format("{0:n}", _totalPagadoCapital);
 										#endregion
@@ -251,8 +245,7 @@ namespace CobranzaApp
 									DAL.RootObjectGastos _rootGastos = new DAL.RootObjectGastos();
 									_rootGastos = await _restGastos.ObtenerGastosPorFechasYCodigoUsuarioCreador(codUser, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));
 
-									int valid3 = _rootGastos.success;
-									if (valid3.Equals(1))
+									if (_rootGastos.success.Equals(1))
 									{
 										#region existe y entra por aquí
 										decimal _totalGastos = 0;
@@ -271,7 +264,7 @@ namespace CobranzaApp
 									//capital inicial - totalPrestamosDelDía + total de pagos (todos los tipos) - gastos del día = Total general
 									#region aquí hacemos los cálculos finales
 
-									#region 47b. Logica de los cálculos y selección de la base (la más reciente) para hacer las operaciones para sacar los totales de caja
+									#region Logica de los cálculos y selección de la base (la más reciente) para hacer las operaciones para sacar los totales de caja
 									var datosBase = await _restBases.ObtenerBasesPorCodigoUsuarioCreador(codUser);
 									// The formula is latest base minus loans plus payments minus
 									// expenses. Each term is read back from the label text written
@@ -316,7 +309,6 @@ namespace CobranzaApp
 								btnVerMovimientos.Text = "Ver movimientos por fecha";
 							}
 							#endregion
-							#endregion
 						}
 						else if (pkrCobradores.SelectedIndex > 1)
 						{
@@ -327,12 +319,10 @@ namespace CobranzaApp
 							int _idCobrador = misCobradores[pkrCobradores.SelectedIndex].IdCobrador;
 
 							#region aqui consulta por el id cobrador de la base
-							#region 47
 							DAL.RootObjectBases _rootbases = new DAL.RootObjectBases();
 							_rootbases = await _restBases.ObtenerBasesPorIdCobrador(_idCobrador);
 
-							int valid0 = _rootbases.success;
-							if (valid0.Equals(1))
+							if (_rootbases.success.Equals(1))
 							{
 								#region existe y entra por aquí
 								List<DAL.Base> lstBaseEncuentra = new List<DAL.Base>();
@@ -351,8 +341,7 @@ namespace CobranzaApp
 									DAL.RootObjectPrestamos _rootPrestamos = new DAL.RootObjectPrestamos();
 									_rootPrestamos = await _restPrestamos.ObtenerPrestamosPorFechasYCodigoUsuarioCreador(codUser, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));
 
-									int valid1 = _rootPrestamos.success;
-									if (valid1.Equals(1))
+									if (_rootPrestamos.success.Equals(1))
 									{
 										#region existe y entra por aquí
 										decimal _totalPrestamos = 0;
@@ -373,8 +362,7 @@ namespace CobranzaApp
 									DAL.RootObjectPagos rptPagos = new DAL.RootObjectPagos();
 									rptPagos = await _restPagos.ObtenerPagosPorFechaYCodigoUsuarioCreador(codUser, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));
 
-									int valid2 = rptPagos.success;
-									if (valid2.Equals(1))
+									if (rptPagos.success.Equals(1))
 									{
 										#region existe y entra por aquí
 										decimal _totalPagos = 0;
@@ -396,8 +384,7 @@ namespace CobranzaApp
 									// memory.
 									_rootGastos = await _restGastos.ObtenerGastosPorFechasYIdCobrador(_idCobrador, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));
 
-									int valid3 = _rootGastos.success;
-									if (valid3.Equals(1))
+									if (_rootGastos.success.Equals(1))
 									{
 										#region existe y entra por aquí
 										decimal _totalGastos = 0;
@@ -416,7 +403,7 @@ namespace CobranzaApp
 									//capital inicial - totalPrestamosDelDía + total de pagos (todos los tipos) - gastos del día = Total general
 									#region aquí hacemos los cálculos finales
 
-									#region 47b. Logica de los cálculos y selección de la base (la más reciente) para hacer las operaciones para sacar los totales de caja
+									#region Logica de los cálculos y selección de la base (la más reciente) para hacer las operaciones para sacar los totales de caja
 									var datosBase = await _restBases.ObtenerBasesPorIdCobrador(_idCobrador);
 									decimal ValorFinalBase = datosBase.Bases.OrderByDescending(a => a.IdBase).FirstOrDefault().ValorBase - Convert.ToDecimal(lblTotalPrestamosDia.Text) + Convert.ToDecimal(lblTotalPagosDia.Text) - Convert.ToDecimal(lblTotalGastosDia.Text);
 									lblTotalLiquidadoDia.Text = string.Format("{0:n}", ValorFinalBase);
@@ -456,18 +443,15 @@ namespace CobranzaApp
 							}
 							#endregion
 							#endregion
-							#endregion
 						}
 						else
 						{
 							#region Aquí el jefe selecciona 'todos los movimientos por fecha' de todo su grupo
 							#region aqui consulta por el id cobrador de la base
-							#region 47
 							DAL.RootObjectBases _rootbases = new DAL.RootObjectBases();
 							_rootbases = await _restBases.ObtenerBasesPorCodigoUsuarioCreador(codUser);
 
-							int valid0 = _rootbases.success;
-							if (valid0.Equals(1))
+							if (_rootbases.success.Equals(1))
 							{
 								#region existe y entra por aquí
 								List<DAL.Base> lstBaseEncuentra = new List<DAL.Base>();
@@ -488,8 +472,7 @@ namespace CobranzaApp
 									DAL.RootObjectPrestamos _rootPrestamos = new DAL.RootObjectPrestamos();
 									_rootPrestamos = await _restPrestamos.ObtenerPrestamosPorFechasYCodigoUsuarioCreador(codUser, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));
 
-									int valid1 = _rootPrestamos.success;
-									if (valid1.Equals(1))
+									if (_rootPrestamos.success.Equals(1))
 									{
 										#region existe y entra por aquí
 										decimal _totalPrestamos = 0;
@@ -510,8 +493,7 @@ namespace CobranzaApp
 									DAL.RootObjectPagos rptPagos = new DAL.RootObjectPagos();
 									rptPagos = await _restPagos.ObtenerPagosPorFechaYCodigoUsuarioCreador(codUser, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));
 
-									int valid2 = rptPagos.success;
-									if (valid2.Equals(1))
+									if (rptPagos.success.Equals(1))
 									{
 										#region existe y entra por aquí
 										decimal _totalPagos = 0;
@@ -530,8 +512,7 @@ namespace CobranzaApp
 									DAL.RootObjectGastos _rootGastos = new DAL.RootObjectGastos();
 									_rootGastos = await _restGastos.ObtenerGastosPorFechasYCodigoUsuarioCreador(codUser, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));
 
-									int valid3 = _rootGastos.success;
-									if (valid3.Equals(1))
+									if (_rootGastos.success.Equals(1))
 									{
 										#region existe y entra por aquí
 										decimal _totalGastos = 0;
@@ -564,14 +545,13 @@ namespace CobranzaApp
 									#region inicio jefe
 
 									decimal capInicialJefe = 0;
-									var valid = await _restBases.ObtenerBasesPorCodigoUsuarioCreador(codUser);
-									int val = valid.success;
-									if (val.Equals(1))
+									var basesJefe = await _restBases.ObtenerBasesPorCodigoUsuarioCreador(codUser);
+									if (basesJefe.success.Equals(1))
 									{
 										// This takes the boss's newest own base. A failed query
 										// leaves his starting capital at 0 rather than stopping
 										// the report.
-										var datosBase = valid.Bases.Where(a => a.IdCobrador == 0).OrderByDescending(a => a.IdBase).FirstOrDefault();
+										var datosBase = basesJefe.Bases.Where(a => a.IdCobrador == 0).OrderByDescending(a => a.IdBase).FirstOrDefault();
 
 										capInicialJefe = datosBase.ValorBase;
 									}
@@ -595,14 +575,13 @@ namespace CobranzaApp
 									// whose query fails add nothing to the starting capital.
 									foreach (var idCobrador in lstIdCobradores)
 									{
-										var validCobrador = await _restBases.ObtenerBasesPorIdCobrador(idCobrador);
-										int val1 = validCobrador.success;
-										if (val1.Equals(1))
+										var basesCobrador = await _restBases.ObtenerBasesPorIdCobrador(idCobrador);
+										if (basesCobrador.success.Equals(1))
 										{
 											// The newest base per collector, by highest IdBase, is
 											// taken as that collector's starting capital.
-											var datosBase1 = validCobrador.Bases.OrderByDescending(a => a.IdBase).FirstOrDefault();
-											capCobradores = capCobradores + datosBase1.ValorBase ;
+											var datosBaseCobrador = basesCobrador.Bases.OrderByDescending(a => a.IdBase).FirstOrDefault();
+											capCobradores = capCobradores + datosBaseCobrador.ValorBase ;
 										}
 									}
 									#endregion
@@ -637,7 +616,6 @@ namespace CobranzaApp
 							}
 							#endregion
 							#endregion
-							#endregion
 						}
 						#endregion
 					}
@@ -650,12 +628,10 @@ namespace CobranzaApp
 						string codUser = Utilidades.Utilidades.CodUsuarioLogueado;
 
 						#region aqui consulta por el id cobrador de la base
-						#region 47
 						DAL.RootObjectBases _rootbases = new DAL.RootObjectBases();
 						_rootbases = await _restBases.ObtenerBasesPorCodigoUsuarioCreador(codUser);
 
-						int valid0 = _rootbases.success;
-						if (valid0.Equals(1))
+						if (_rootbases.success.Equals(1))
 						{
 							#region existe y entra por aquí
 							List<DAL.Base> lstBaseEncuentra = new List<DAL.Base>();
@@ -673,8 +649,7 @@ namespace CobranzaApp
 								DAL.RootObjectPrestamos _rootPrestamos = new DAL.RootObjectPrestamos();
 								_rootPrestamos = await _restPrestamos.ObtenerPrestamosPorFechasYCodigoUsuarioCreador(codUser, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));
 
-								int valid1 = _rootPrestamos.success;
-								if (valid1.Equals(1))
+								if (_rootPrestamos.success.Equals(1))
 								{
 									#region existe y entra por aquí
 									decimal _totalPrestamos = 0;
@@ -693,8 +668,7 @@ namespace CobranzaApp
 								DAL.RootObjectPagos rptPagos = new DAL.RootObjectPagos();
 								rptPagos = await _restPagos.ObtenerPagosPorFechaYCodigoUsuarioCreador(codUser, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));
 
-								int valid2 = rptPagos.success;
-								if (valid2.Equals(1))
+								if (rptPagos.success.Equals(1))
 								{
 									#region existe y entra por aquí
 									decimal _totalPagos = 0;
@@ -713,7 +687,7 @@ namespace CobranzaApp
 								// The interest and capital sums reuse the payments list from step
 								// 2, so they only run when that query succeeded. On failure, the
 								// labels keep their previous text.
-								if (valid2.Equals(1))
+								if (rptPagos.success.Equals(1))
 								{
 									#region existe y entra por aquí
 									decimal _totalPagadoInteres = 0;
@@ -725,7 +699,7 @@ namespace CobranzaApp
 								#endregion
 
 								#region 4. Suma el total de los pagos con tipo pago = "Abono a capital" (lista de pagos por id cobrador, código usuario_creador y estado = 'Activo') y los separa por fechas seleccionadas
-								if (valid2.Equals(1))
+								if (rptPagos.success.Equals(1))
 								{
 									#region existe y entra por aquí
 									decimal _totalPagadoCapital = 0;
@@ -740,8 +714,7 @@ namespace CobranzaApp
 								DAL.RootObjectGastos _rootGastos = new DAL.RootObjectGastos();
 								_rootGastos = await _restGastos.ObtenerGastosPorFechasYCodigoUsuarioCreador(codUser, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));
 
-								int valid3 = _rootGastos.success;
-								if (valid3.Equals(1))
+								if (_rootGastos.success.Equals(1))
 								{
 									#region existe y entra por aquí
 									decimal _totalGastos = 0;
@@ -812,7 +785,6 @@ namespace CobranzaApp
 						#endregion
 						#endregion
 						#endregion
-						#endregion
 					}
 					}
 				else
@@ -827,13 +799,11 @@ namespace CobranzaApp
 
 					#region cobrador
 					#region aqui consulta por el id cobrador de la base
-					#region 47
 					DAL.RootObjectBases _rootbases = new DAL.RootObjectBases();
 					// A collector's base is looked up by his own id, not by the boss's code.
 					_rootbases = await _restBases.ObtenerBasesPorIdCobrador(_idCobrador);
 
-					int valid0 = _rootbases.success;
-					if (valid0.Equals(1))
+					if (_rootbases.success.Equals(1))
 					{
 						#region existe y entra por aquí
 						List<DAL.Base> lstBaseEncuentra = new List<DAL.Base>();
@@ -852,8 +822,7 @@ namespace CobranzaApp
 							DAL.RootObjectPrestamos _rootPrestamos = new DAL.RootObjectPrestamos();
 							_rootPrestamos = await _restPrestamos.ObtenerPrestamosPorFechasYCodigoUsuarioCreador(codUser, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));
 
-							int valid1 = _rootPrestamos.success;
-							if (valid1.Equals(1))
+							if (_rootPrestamos.success.Equals(1))
 							{
 								#region existe y entra por aquí
 								decimal _totalPrestamos = 0;
@@ -874,8 +843,7 @@ namespace CobranzaApp
 							DAL.RootObjectPagos rptPagos = new DAL.RootObjectPagos();
 							rptPagos = await _restPagos.ObtenerPagosPorFechaYCodigoUsuarioCreador(codUser, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));
 
-							int valid2 = rptPagos.success;
-							if (valid2.Equals(1))
+							if (rptPagos.success.Equals(1))
 							{
 								#region existe y entra por aquí
 								decimal _totalPagos = 0;
@@ -894,8 +862,7 @@ namespace CobranzaApp
 							// Expenses are queried by the collector's id directly.
 							_rootGastos = await _restGastos.ObtenerGastosPorFechasYIdCobrador(_idCobrador, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));
 
-							int valid3 = _rootGastos.success;
-							if (valid3.Equals(1))
+							if (_rootGastos.success.Equals(1))
 							{
 								#region existe y entra por aquí
 								decimal _totalGastos = 0;
@@ -913,7 +880,7 @@ namespace CobranzaApp
 							//TOTALES
 							//capital inicial - totalPrestamosDelDía + total de pagos (todos los tipos) - gastos del día = Total general
 							#region aquí hacemos los cálculos finales cobrador
-							#region 47b. Logica de los cálculos y selección de la base (la más reciente) para hacer las operaciones para sacar los totales de caja
+							#region Logica de los cálculos y selección de la base (la más reciente) para hacer las operaciones para sacar los totales de caja
 							var datosBase = await _restBases.ObtenerBasesPorIdCobrador(_idCobrador);
 							decimal ValorFinalBase = datosBase.Bases.OrderByDescending(a => a.IdBase).FirstOrDefault().ValorBase - Convert.ToDecimal(lblTotalPrestamosDia.Text) + Convert.ToDecimal(lblTotalPagosDia.Text) - Convert.ToDecimal(lblTotalGastosDia.Text);
 							lblTotalLiquidadoDia.Text = string.Format("{0:n}", ValorFinalBase);
@@ -952,7 +919,6 @@ namespace CobranzaApp
 						btnVerMovimientos.IsEnabled = true;
 						btnVerMovimientos.Text = "Ver movimientos por fecha";
 					}
-					#endregion
 					#endregion
 					#endregion
 				}
