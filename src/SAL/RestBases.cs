@@ -105,7 +105,7 @@ namespace CobranzaApp.SAL
         /// </summary>
         protected async Task<RootObjectBases> GetAsJsonBases()
         {
-            RootObjectBases objA = new RootObjectBases();
+            RootObjectBases dataObjects = new RootObjectBases();
 
             using (var client = new HttpClient())
             {
@@ -124,12 +124,12 @@ namespace CobranzaApp.SAL
                     {
                         // Deserialization runs on a pool thread; if the server sends JSON literal
                         // null, the result can be null instead of the empty default.
-                        objA = await Task.Run(() => JsonConvert.DeserializeObject<RootObjectBases>(json)).ConfigureAwait(false);
+                        dataObjects = await Task.Run(() => JsonConvert.DeserializeObject<RootObjectBases>(json)).ConfigureAwait(false);
                     }
                 }
             }
 
-            return objA;
+            return dataObjects;
         }
 
         public async Task<RootObjectBases> ObtenerUltimaBasePorCodigoUsuarioCreador(string CodigoUsuarioCreador)
@@ -139,7 +139,7 @@ namespace CobranzaApp.SAL
 
         protected async Task<RootObjectBases> GetAsJsonUltimaBasePorCodigoUsuarioCreador(string CodigoUsuarioCreador)
         {
-            RootObjectBases objA = new RootObjectBases();
+            RootObjectBases dataObjects = new RootObjectBases();
 
             using (var client = new HttpClient())
             {
@@ -160,12 +160,12 @@ namespace CobranzaApp.SAL
                     var json = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                     if (!string.IsNullOrWhiteSpace(json))
                     {
-                        objA = await Task.Run(() => JsonConvert.DeserializeObject<RootObjectBases>(json)).ConfigureAwait(false);
+                        dataObjects = await Task.Run(() => JsonConvert.DeserializeObject<RootObjectBases>(json)).ConfigureAwait(false);
                     }
                 }
             }
 
-            return objA;
+            return dataObjects;
         }
 
         public async Task<RootObjectBases> ObtenerUltimaBasePorIdCobrador(int _idCobrador)
@@ -175,7 +175,7 @@ namespace CobranzaApp.SAL
 
         protected async Task<RootObjectBases> GetAsJsonUltimaBasePorIdCobrador(int _idCobrador)
         {
-            RootObjectBases objA = new RootObjectBases();
+            RootObjectBases dataObjects = new RootObjectBases();
 
             using (var client = new HttpClient())
             {
@@ -196,12 +196,12 @@ namespace CobranzaApp.SAL
                     var json = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                     if (!string.IsNullOrWhiteSpace(json))
                     {
-                        objA = await Task.Run(() => JsonConvert.DeserializeObject<RootObjectBases>(json)).ConfigureAwait(false);
+                        dataObjects = await Task.Run(() => JsonConvert.DeserializeObject<RootObjectBases>(json)).ConfigureAwait(false);
                     }
                 }
             }
 
-            return objA;
+            return dataObjects;
         }
 
         public async Task<RootObjectBases> ObtenerBasesPorCodigoUsuarioCreador(string CodigoUsuarioCreador)
@@ -211,7 +211,7 @@ namespace CobranzaApp.SAL
 
         protected async Task<RootObjectBases> GetAsJsonBasesPorCodigoUsuarioCreador(string CodigoUsuarioCreador)
         {
-            RootObjectBases objA = new RootObjectBases();
+            RootObjectBases dataObjects = new RootObjectBases();
 
             using (var client = new HttpClient())
             {
@@ -232,12 +232,12 @@ namespace CobranzaApp.SAL
                     var json = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                     if (!string.IsNullOrWhiteSpace(json))
                     {
-                        objA = await Task.Run(() => JsonConvert.DeserializeObject<RootObjectBases>(json)).ConfigureAwait(false);
+                        dataObjects = await Task.Run(() => JsonConvert.DeserializeObject<RootObjectBases>(json)).ConfigureAwait(false);
                     }
                 }
             }
 
-            return objA;
+            return dataObjects;
         }
 
         public async Task<RootObjectBases> ObtenerBasesPorIdCobrador(int _idCobrador)
@@ -251,7 +251,7 @@ namespace CobranzaApp.SAL
         /// </summary>
         protected async Task<RootObjectBases> GetAsJsonBasesPorIdCobrador(int _idCobrador)
         {
-            RootObjectBases objA = new RootObjectBases();
+            RootObjectBases dataObjects = new RootObjectBases();
 
             using (var client = new HttpClient())
             {
@@ -270,12 +270,12 @@ namespace CobranzaApp.SAL
                     var json = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                     if (!string.IsNullOrWhiteSpace(json))
                     {
-                        objA = await Task.Run(() => JsonConvert.DeserializeObject<RootObjectBases>(json)).ConfigureAwait(false);
+                        dataObjects = await Task.Run(() => JsonConvert.DeserializeObject<RootObjectBases>(json)).ConfigureAwait(false);
                     }
                 }
             }
 
-            return objA;
+            return dataObjects;
         }
 
         #endregion Row Actions

@@ -68,7 +68,7 @@ namespace CobranzaApp.SAL
         /// </summary>
         protected async Task<RootObjectCapitalInicial> GetAsJsonCapitalInicial(string _codigoUsuarioCreador)
         {
-            RootObjectCapitalInicial objA = new RootObjectCapitalInicial();
+            RootObjectCapitalInicial dataObjects = new RootObjectCapitalInicial();
 
             using (var client = new HttpClient())
             {
@@ -91,12 +91,12 @@ namespace CobranzaApp.SAL
                     {
                         // Parsing happens on a pool thread after ConfigureAwait(false), so the
                         // continuation is not on the UI thread.
-                        objA = await Task.Run(() => JsonConvert.DeserializeObject<RootObjectCapitalInicial>(json)).ConfigureAwait(false);
+                        dataObjects = await Task.Run(() => JsonConvert.DeserializeObject<RootObjectCapitalInicial>(json)).ConfigureAwait(false);
                     }
                 }
             }
 
-            return objA;
+            return dataObjects;
         }
 
         /// <summary>
