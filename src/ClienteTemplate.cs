@@ -35,7 +35,7 @@ namespace CobranzaApp
             };
             lblNombre.SetBinding(Label.TextProperty, new Binding("NombreCompletoCliente"));
 
-            // Shown only through topsection5, which is not part of mainSection, so the
+            // Shown only through seccionFechaRegistro, which is not part of mainSection, so the
             // registration date and the Activo switch never appear.
             Label lblFechaRegistro = new Label
             {               
@@ -68,7 +68,7 @@ namespace CobranzaApp
             Switch chkActivo = new Switch { IsEnabled = false, HorizontalOptions = LayoutOptions.End };
             chkActivo.SetBinding(Switch.IsToggledProperty, new Binding("Activo"));
 
-            // Bound to IdRuta but only placed in topsection8, which mainSection does not include.
+            // Bound to IdRuta but only placed in seccionIdRuta, which mainSection does not include.
             Label lblIdRuta = new Label
             {
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -115,7 +115,7 @@ namespace CobranzaApp
 
              // Only the sections listed in mainSection are displayed; the others are built and
              // then discarded.
-             var topsection = new StackLayout
+             var seccionNumeroCliente = new StackLayout
                  {
                      Orientation = StackOrientation.Horizontal,
                      Children = {
@@ -123,14 +123,14 @@ namespace CobranzaApp
                      }
                  };
 
-             var topsection2 = new StackLayout
+             var seccionNombre = new StackLayout
              {
                  Orientation = StackOrientation.Horizontal,
                  Children = {
                          lblNombre                                                                                                            
                      }
              };
-            var topsection3 = new StackLayout
+            var seccionDireccion = new StackLayout
              {
                  Orientation = StackOrientation.Horizontal,
                  Children = { 
@@ -138,7 +138,7 @@ namespace CobranzaApp
                         }
              };           
 
-            var topsection5 = new StackLayout
+            var seccionFechaRegistro = new StackLayout
              {
                  Orientation = StackOrientation.Horizontal,
                  Children = {
@@ -147,7 +147,7 @@ namespace CobranzaApp
                      }
              };
 
-            var topsection6 = new StackLayout()
+            var seccionNumeroContacto = new StackLayout()
              {
                  Orientation = StackOrientation.Horizontal,
                  Children = {
@@ -157,7 +157,7 @@ namespace CobranzaApp
              };
             // Reads as "Posición <n> en <route name>"; the order of the children forms that
             // sentence.
-            var topsection7 = new StackLayout
+            var seccionPosicion = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 Children = {
@@ -166,9 +166,9 @@ namespace CobranzaApp
                             lblNombreRuta                                                                                                                                                                                                     
                            }
             };
-            var topsection8 = new StackLayout{ Orientation = StackOrientation.Horizontal, Children= {lblIdRuta}};
+            var seccionIdRuta = new StackLayout{ Orientation = StackOrientation.Horizontal, Children= {lblIdRuta}};
 
-            var topsection9 = new StackLayout
+            var seccionDetalles = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.EndAndExpand,
@@ -178,7 +178,7 @@ namespace CobranzaApp
             };
             // The payment buttons have no text and no handlers, and this section is not in
             // mainSection.
-            var topsection11 = new StackLayout
+            var seccionBotonesPago = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
@@ -186,7 +186,7 @@ namespace CobranzaApp
                             btnPago,btnParcial,btnNoPago
                 }
             };
-            var topsection12 = new StackLayout
+            var seccionPagoAlDia = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.Start,
@@ -195,7 +195,7 @@ namespace CobranzaApp
                 }
             };
             //Saldo en Capital y su valor
-            var topsection13 = new StackLayout
+            var seccionSaldo = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions=LayoutOptions.Start,
@@ -212,12 +212,12 @@ namespace CobranzaApp
                     Margin = new Thickness(3, 3, 3, 3),
                     Orientation = StackOrientation.Vertical,
                     Children = {
-                        topsection2,
-                        topsection3,
-                        topsection6,
-                        topsection7,
-                        topsection13,
-                        topsection9
+                        seccionNombre,
+                        seccionDireccion,
+                        seccionNumeroContacto,
+                        seccionPosicion,
+                        seccionSaldo,
+                        seccionDetalles
                     }
                 };
             // Assigning View is what makes the cell render; without it the row would be empty.

@@ -252,8 +252,6 @@ namespace CobranzaApp
                         {
                             if (cliente.PosicionCliente < posicionActual)
                             {
-                                int posicionMaxActual = posicionActual;
-                                List<Cliente> clientesAActualizarAscendente = new List<Cliente>();
                                 // Moving the client to a smaller position in the same group. Every
                                 // client returned for the range between the new and the old
                                 // position is renumbered one step after the one before it,
@@ -262,11 +260,11 @@ namespace CobranzaApp
                                 // and 4 into 3, 4 and 5. The positions come from the order the
                                 // list arrives in, not from each client's stored position, so the
                                 // service must return them ascending.
-                                RootObjectClientes rootObjectClientesPosicionDesdeNuevaAscendente = await _restClientes.obtenerClientesDesdePosicionNuevaAscendente(misRutas[RutaPkr.SelectedIndex].IdRuta.ToString(), cliente.PosicionCliente, posicionMaxActual);
+                                RootObjectClientes rootObjectClientesPosicionDesdeNuevaAscendente = await _restClientes.obtenerClientesDesdePosicionNuevaAscendente(misRutas[RutaPkr.SelectedIndex].IdRuta.ToString(), cliente.PosicionCliente, posicionActual);
                                 int nuevaPosicionParaActualizar = cliente.PosicionCliente + 1;
                                 foreach (Cliente v in rootObjectClientesPosicionDesdeNuevaAscendente.Clientes)
                                 {
-                                    var clienteAEditar2 = new Cliente
+                                    var clienteAEditar = new Cliente
                                         {
                                         IdCliente = v.IdCliente,
                                         NombresCliente = v.NombresCliente,
@@ -280,24 +278,22 @@ namespace CobranzaApp
                                         IdRuta = misRutas[RutaPkr.SelectedIndex].IdRuta,
                                         Saldo = v.Saldo
                                     };
-                                        nuevaPosicionParaActualizar = clienteAEditar2.PosicionCliente + 1;
-                                        await _restClientes.ActualizarCliente(clienteAEditar2);
+                                        nuevaPosicionParaActualizar = clienteAEditar.PosicionCliente + 1;
+                                        await _restClientes.ActualizarCliente(clienteAEditar);
                                 }
                             }
                             else if (cliente.PosicionCliente > posicionActual)
                             {
-                                int posicionMaxActual = posicionActual;
-                                List<Cliente> clientesAActualizar = new List<Cliente>();
                                 // Moving the client to a larger position in the same group. Each
                                 // returned client is numbered one below the previous one, starting
                                 // at new − 1. For example, moving from 2 to 5 should turn the
                                 // clients at 5, 4 and 3 into 4, 3 and 2. This only lines up if the
                                 // service returns them in descending order.
-                                RootObjectClientes rootObjectClientesPosicionDesdeNuevaDescendente = await _restClientes.obtenerClientesDesdePosicionNuevaDescendente(misRutas[RutaPkr.SelectedIndex].IdRuta.ToString(), cliente.PosicionCliente, posicionMaxActual);
+                                RootObjectClientes rootObjectClientesPosicionDesdeNuevaDescendente = await _restClientes.obtenerClientesDesdePosicionNuevaDescendente(misRutas[RutaPkr.SelectedIndex].IdRuta.ToString(), cliente.PosicionCliente, posicionActual);
                                 int nuevaPosicionParaActualizar = cliente.PosicionCliente - 1;
                                 foreach (Cliente v in rootObjectClientesPosicionDesdeNuevaDescendente.Clientes)
                                 {
-                                    var clienteAEditar2 = new Cliente
+                                    var clienteAEditar = new Cliente
                                     {
                                         IdCliente = v.IdCliente,
                                         NombresCliente = v.NombresCliente,
@@ -311,8 +307,8 @@ namespace CobranzaApp
                                         IdRuta = misRutas[RutaPkr.SelectedIndex].IdRuta,
                                         Saldo = v.Saldo
                                     };
-                                    nuevaPosicionParaActualizar = clienteAEditar2.PosicionCliente - 1;
-                                    await _restClientes.ActualizarCliente(clienteAEditar2);
+                                    nuevaPosicionParaActualizar = clienteAEditar.PosicionCliente - 1;
+                                    await _restClientes.ActualizarCliente(clienteAEditar);
                                 }
                             }
                         }
@@ -333,7 +329,6 @@ namespace CobranzaApp
                         }
                         else
                         {
-                            List<Cliente> clientesAActualizarViejaRuta = new List<Cliente>();
                             // Group changed. First the old group closes the gap left by this
                             // client. Everyone after the old position is renumbered consecutively,
                             // starting at the old position. For example, if the client was at 3,
@@ -344,7 +339,7 @@ namespace CobranzaApp
                                 int nuevaPosicionParaActualizar = posicionActual;
                                 foreach (Cliente v in rootObjectClientesPosicionDesdeNuevaHastaElUltimoVieja.Clientes)
                                 {
-                                    var clienteAEditar2 = new Cliente
+                                    var clienteAEditar = new Cliente
                                     {
                                         IdCliente = v.IdCliente,
                                         NombresCliente = v.NombresCliente,
@@ -358,12 +353,11 @@ namespace CobranzaApp
                                         IdRuta = miIdRuta,
                                         Saldo = v.Saldo
                                     };
-                                    nuevaPosicionParaActualizar = clienteAEditar2.PosicionCliente + 1;
-                                    await _restClientes.ActualizarCliente(clienteAEditar2);
+                                    nuevaPosicionParaActualizar = clienteAEditar.PosicionCliente + 1;
+                                    await _restClientes.ActualizarCliente(clienteAEditar);
                                 }
                             }
 
-                            List<Cliente> clientesAActualizar = new List<Cliente>();
                             // Then the new group makes room. Clients from the chosen position
                             // onward are pushed one step later, starting at chosen + 1, so the
                             // chosen slot is free for this client.
@@ -373,7 +367,7 @@ namespace CobranzaApp
                                 int nuevaPosicionParaActualizar = cliente.PosicionCliente + 1;
                                 foreach (Cliente v in rootObjectClientesPosicionDesdeNuevaHastaElUltimo.Clientes)
                                 {
-                                    var clienteAEditar2 = new Cliente
+                                    var clienteAEditar = new Cliente
                                     {
                                         IdCliente = v.IdCliente,
                                         NombresCliente = v.NombresCliente,
@@ -387,8 +381,8 @@ namespace CobranzaApp
                                         IdRuta = misRutas[RutaPkr.SelectedIndex].IdRuta,
                                         Saldo = v.Saldo
                                     };
-                                    nuevaPosicionParaActualizar = clienteAEditar2.PosicionCliente + 1;
-                                    await _restClientes.ActualizarCliente(clienteAEditar2);
+                                    nuevaPosicionParaActualizar = clienteAEditar.PosicionCliente + 1;
+                                    await _restClientes.ActualizarCliente(clienteAEditar);
                                 }
                             }
                         }

@@ -39,14 +39,14 @@ namespace CobranzaApp
 
                 if(Utilidades.Utilidades.RolLogueado == "Jefe")
                 {
-                    var listaClientebyUsuario = Utilidades.Utilidades.CodUsuarioLogueado;
-                    var r = await _restClientes.obtenerClientesMorososPorCodigoUsuarioCreador(listaClientebyUsuario);
-                    if (r.success.Equals(1))
+                    var codUser = Utilidades.Utilidades.CodUsuarioLogueado;
+                    var morosos = await _restClientes.obtenerClientesMorososPorCodigoUsuarioCreador(codUser);
+                    if (morosos.success.Equals(1))
                     {
 
                         // Sorted by route first, then by position within the route. For example,
                         // route 1 position 5 comes before route 2 position 1.
-                        this.listViewClientesEnMora.ItemsSource = r.Clientes.OrderBy(c => c.IdRuta).ThenBy(n => n.PosicionCliente);
+                        this.listViewClientesEnMora.ItemsSource = morosos.Clientes.OrderBy(c => c.IdRuta).ThenBy(n => n.PosicionCliente);
                     }
                     else
                     {
@@ -75,7 +75,7 @@ namespace CobranzaApp
         {
             try
             {
-                // The items come from r.Clientes, so the selected item is cast to Cliente and
+                // The items come from morosos.Clientes, so the selected item is cast to Cliente and
                 // handed to the edit page. A cleared selection opens nothing, and the selection is
                 // cleared after the push so the same client can be tapped again.
                 if (e.SelectedItem == null) return;

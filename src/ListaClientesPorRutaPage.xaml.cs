@@ -157,10 +157,10 @@ namespace CobranzaApp
 								// These are the ids on this route minus the ids that already have
 								// a payment today. Except also drops duplicate ids. For example,
 								// route ids {1, 2, 3} and paid ids {2, 9} give {1, 3}.
-								List<int> lij = todosLosClientesPorUsuario.Select(p => p.IdCliente).Except(listaIdsClientesConPagosHoy).ToList();
+								List<int> idsClientesSinPagosHoy = todosLosClientesPorUsuario.Select(p => p.IdCliente).Except(listaIdsClientesConPagosHoy).ToList();
 
 								var items = from s in todosLosClientesPorUsuario
-											.Where(a => lij.Contains(a.IdCliente))
+											.Where(a => idsClientesSinPagosHoy.Contains(a.IdCliente))
 											select s;
 
 								if (miConfig.OcultarClientesSinSaldo.Equals("N"))
@@ -235,10 +235,10 @@ namespace CobranzaApp
 
 								// This is the same subtraction as in the hide-paid branch, but
 								// applied to the clients due today instead of the whole route.
-								List<int> lij = todosLosClientesPorUsuario.Select(p => p.IdCliente).Except(listaIdsClientesConPagosHoy).ToList();
+								List<int> idsClientesSinPagosHoy = todosLosClientesPorUsuario.Select(p => p.IdCliente).Except(listaIdsClientesConPagosHoy).ToList();
 
 								var items = from s in todosLosClientesPorUsuario
-											.Where(a => lij.Contains(a.IdCliente))
+											.Where(a => idsClientesSinPagosHoy.Contains(a.IdCliente))
 											select s;
 
 								if (miConfig.OcultarClientesSinSaldo.Equals("N"))
@@ -289,7 +289,7 @@ namespace CobranzaApp
 				if (keyword != buscador.Text) return;
 				if (rootObjectPorRuta.success == 1)
 				{
-					List<Cliente> ListaC = new List<Cliente>();
+					List<Cliente> clientesEncontrados = new List<Cliente>();
 
 					var items = from s in rootObjectPorRuta.Clientes
 										.Where(c => c.NombreCompletoCliente.ToLower().Contains(keyword.ToLower()))
@@ -297,9 +297,9 @@ namespace CobranzaApp
 
 					foreach (var item in items)
 					{
-						ListaC.Add(item);
+						clientesEncontrados.Add(item);
 					}
-					listaClientesPorRuta.ItemsSource = ListaC;
+					listaClientesPorRuta.ItemsSource = clientesEncontrados;
 				}
 				else
 				{
