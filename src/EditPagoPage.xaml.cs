@@ -113,16 +113,16 @@ namespace CobranzaApp
                     IdPrestamo = pago.IdPrestamo,
                     FechaPago = Convert.ToDateTime( fechaPagoDatePicker.Date ),
                     TipoPago = tipoPago,
-                    ValorPago = Convert.ToDecimal( valorPagoEntry.Text.Replace( ".", "," ).Replace( ",", "," ), Utilidades.Utilidades.FormatoDecimal ),
+                    ValorPago = Convert.ToDecimal( valorPagoEntry.Text.Replace( ".", "," ), Utilidades.Utilidades.FormatoDecimal ),
                     NotaPago = notaPagoEntry.Text
                 };
                 //-----
-                var lst_prestamos = await _restPagos.obtenerPagosPorIdPrestamo( _prestamo.IdPrestamo.ToString() );//una petición rest
+                var lst_pagos = await _restPagos.obtenerPagosPorIdPrestamo( _prestamo.IdPrestamo.ToString() );//una petición rest
                 // The newest payment is taken as the one with the highest IdPago. If the loan has
                 // no payments, the value stays 0.
-                IEnumerable<Pago> organizarPrestamos = lst_prestamos.Pagos.OrderByDescending( c => c.IdPago );
+                IEnumerable<Pago> organizarPagos = lst_pagos.Pagos.OrderByDescending( c => c.IdPago );
                 decimal valorTotalAbonadoCapitalTemp = 0;
-                foreach ( Pago item in organizarPrestamos )
+                foreach ( Pago item in organizarPagos )
                 {
                     valorTotalAbonadoCapitalTemp = item.ValorPago;
                     break;
@@ -216,10 +216,10 @@ namespace CobranzaApp
                 // conversion, so "1500.50" becomes "1500,50" and is read with ',' as the decimal
                 // separator. With several entries the last one wins. With none, the client's
                 // balance keeps its old value but is still sent back.
-                _cliente.Saldo = string.IsNullOrEmpty( item.miSaldo ) == true ? 0 : Convert.ToDecimal( item.miSaldo.Replace( ".", "," ).Replace( ",", "," ), Utilidades.Utilidades.FormatoDecimal );
+                _cliente.Saldo = string.IsNullOrEmpty( item.miSaldo ) == true ? 0 : Convert.ToDecimal( item.miSaldo.Replace( ".", "," ), Utilidades.Utilidades.FormatoDecimal );
             }
             //ahora actualizar el saldo
-            string m = await _restClientes.ActualizarCliente( _cliente );
+            await _restClientes.ActualizarCliente( _cliente );
             //en vista de que no es necesario no lo visualizo
         }
         //fin

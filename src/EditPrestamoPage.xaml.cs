@@ -91,8 +91,8 @@ namespace CobranzaApp
                 _prestamoGlobal = miPrestamo;
 
 
-				var mensajeActualiazado = await _restPrestamos.ActualizarPrestamo(_prestamoGlobal);
-				await DisplayAlert("Confirmación", mensajeActualiazado, "Aceptar");
+				var mensajeActualizado = await _restPrestamos.ActualizarPrestamo(_prestamoGlobal);
+				await DisplayAlert("Confirmación", mensajeActualizado, "Aceptar");
                 // Removes this page and the one below it once PagosPage is pushed over them, so
                 // neither appears again and returning from PagosPage skips both.
                 var anteriores = Navigation.NavigationStack.Skip(Navigation.NavigationStack.Count - 2).ToList();
@@ -252,9 +252,9 @@ namespace CobranzaApp
                 }
                 // The stored string begins with a comma, so the first element is empty; only the
                 // last element is used, as the due date. With no date there the due date stays.
-                var fechaPagoLitsa = fechas.Split(',');
-                if (!string.IsNullOrEmpty(fechaPagoLitsa.Last()))
-                    _fechaVencimiento = Convert.ToDateTime(fechaPagoLitsa.Last());
+                var fechasPagoLista = fechas.Split(',');
+                if (!string.IsNullOrEmpty(fechasPagoLista.Last()))
+                    _fechaVencimiento = Convert.ToDateTime(fechasPagoLista.Last());
                 _prestamoGlobal.FechaVencimiento = _fechaVencimiento;
                 await _restPrestamos.ActualizarPrestamo(_prestamoGlobal);
                 await actualizarSaldoEnCliente();
@@ -335,8 +335,8 @@ namespace CobranzaApp
                 // payments recorded.
                 if (estadoPrestamoSwitch.IsToggled || sumaPagos <= 0)
                 {
-					var preguntaEliminarVenta = await DisplayAlert("Confirmación", "¿Desea eliminar el préstamo? también serán eliminados los pagos asociados a este préstamo. No quedará registro alguno de los pagos ni de este préstamo.", "Si", "No");
-					if (!preguntaEliminarVenta)
+					var preguntaEliminarPrestamo = await DisplayAlert("Confirmación", "¿Desea eliminar el préstamo? también serán eliminados los pagos asociados a este préstamo. No quedará registro alguno de los pagos ni de este préstamo.", "Si", "No");
+					if (!preguntaEliminarPrestamo)
 					{
                         btnEliminarPrestamo.IsEnabled = true;
                         btnEliminarPrestamo.Text = "Eliminar préstamo";
@@ -344,8 +344,8 @@ namespace CobranzaApp
                     }
 					// The loan is deleted before its payments; if the payment deletion fails, the
 					// payments remain without the loan.
-					var mensajeElimninarReiduo = await _restPrestamos.EliminarPrestamo(prestamo);
-					await DisplayAlert("Eliminación", mensajeElimninarReiduo, "Aceptar");
+					var mensajeEliminarPrestamo = await _restPrestamos.EliminarPrestamo(prestamo);
+					await DisplayAlert("Eliminación", mensajeEliminarPrestamo, "Aceptar");
 
 					var mensajeEliminarPagos = await _restPagos.EliminarPagosPorIdPrestamo(prestamo);
 					await DisplayAlert("Eliminación", mensajeEliminarPagos, "Aceptar");
@@ -426,11 +426,11 @@ namespace CobranzaApp
 			var rptSaldoCliente = await _restClientes.obtenerSaldoDelCliente(_cliente.IdCliente.ToString());
             foreach (var elemento in rptSaldoCliente.Saldo)
             {
-                // The Replace(",",",") does nothing; with several records the last one's balance
-                // wins, and an empty balance counts as 0.
-                _cliente.Saldo = string.IsNullOrEmpty(elemento.miSaldo) ? 0 : Convert.ToDecimal(elemento.miSaldo.Replace(".",",").Replace(",",","), Utilidades.Utilidades.FormatoDecimal);
+                // With several records the last one's balance wins, and an empty balance counts
+                // as 0.
+                _cliente.Saldo = string.IsNullOrEmpty(elemento.miSaldo) ? 0 : Convert.ToDecimal(elemento.miSaldo.Replace(".",","), Utilidades.Utilidades.FormatoDecimal);
             }
-            var mensaje = await _restClientes.ActualizarCliente(_cliente);
+            await _restClientes.ActualizarCliente(_cliente);
 		}
 	}
 }

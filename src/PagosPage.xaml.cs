@@ -183,9 +183,8 @@ namespace CobranzaApp
         }
         private async Task actualizarSaldoEnCliente()
         {
-            RestClientes rClientes = _restClientes;
             var clienteId = _cliente.IdCliente;
-            var rootObjectSaldo = await rClientes.obtenerSaldoDelCliente(clienteId.ToString());
+            var rootObjectSaldo = await _restClientes.obtenerSaldoDelCliente(clienteId.ToString());
             List<Saldo> saldos = rootObjectSaldo.Saldo;
 
             foreach (var item in saldos)
@@ -193,7 +192,7 @@ namespace CobranzaApp
                 // Every saldo entry overwrites the previous one, so the last entry wins. An empty
                 // or null miSaldo counts as 0. Dots become commas before Convert.ToDecimal, and
                 // the comma is read as the decimal separator whatever the device culture.
-                _cliente.Saldo = (string.IsNullOrEmpty(item.miSaldo)) ? 0 : Convert.ToDecimal(item.miSaldo.Replace(".", ",").Replace(",", ","), Utilidades.Utilidades.FormatoDecimal);
+                _cliente.Saldo = (string.IsNullOrEmpty(item.miSaldo)) ? 0 : Convert.ToDecimal(item.miSaldo.Replace(".", ","), Utilidades.Utilidades.FormatoDecimal);
             }
             await _restClientes.ActualizarCliente(_cliente);
         }
@@ -253,8 +252,7 @@ namespace CobranzaApp
                 RootObjectPagos lstPagos = new RootObjectPagos();
 
                 lstPagos = await _restPagos.obtenerPagosPorIdPrestamo(_prestamo.IdPrestamo.ToString());
-                var success = lstPagos.success;
-                if (success.Equals(1))
+                if (lstPagos.success.Equals(1))
                 {
                     listaPagosPorIdPrestamo = lstPagos.Pagos;
                 }

@@ -58,7 +58,7 @@ namespace CobranzaApp
             valorPrestamoLabel.SetBinding(Label.TextProperty, new Binding("ValorPrestamoFormateado"));
 
 
-            var interesPrestamindoLabelTitle = new Label { Text = "Interes: ", FontAttributes = FontAttributes.Bold };
+            var interesPrestamoLabelTitle = new Label { Text = "Interes: ", FontAttributes = FontAttributes.Bold };
             var interesPrestamoLabel = new Label
             {
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -67,7 +67,7 @@ namespace CobranzaApp
             ;
             interesPrestamoLabel.SetBinding(Label.TextProperty, new Binding("Interes"));
 
-            var plazoPrestamindoLabelTitle = new Label { Text = "Plazo en días: ", FontAttributes = FontAttributes.Bold };
+            var plazoPrestamoLabelTitle = new Label { Text = "Plazo en días: ", FontAttributes = FontAttributes.Bold };
             var plazoPrestamoLabel = new Label
             {
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -97,20 +97,20 @@ namespace CobranzaApp
             cuotaPromedioLabel.SetBinding(Label.TextProperty, new Binding("CuotaPrestamo"));
 
 
-            var EstadoPrestamoLabelTitle = new Label { Text = "Préstamo cancelado: ", FontAttributes = FontAttributes.Bold };
-            var estadoPrestamoLabel = new Switch
+            var estadoPrestamoLabelTitle = new Label { Text = "Préstamo cancelado: ", FontAttributes = FontAttributes.Bold };
+            var estadoPrestamoSwitch = new Switch
             {
                 HorizontalOptions = LayoutOptions.End
             }
             ;
             // The Switch's IsToggled property binds two-way by default, so flipping it in a row
             // writes the new value back into the bound item's EstadoPrestamo, not only the screen.
-            estadoPrestamoLabel.SetBinding(Switch.IsToggledProperty, new Binding("EstadoPrestamo"));
+            estadoPrestamoSwitch.SetBinding(Switch.IsToggledProperty, new Binding("EstadoPrestamo"));
 
 
             // The hint has fixed text and no binding, so it reads the same in every row whatever
             // the loan's data.
-            var masInformacionLabelLabel = new Label { Text = "Más..", FontAttributes = FontAttributes.Bold, TextColor = Color.Red };
+            var masInformacionLabel = new Label { Text = "Más..", FontAttributes = FontAttributes.Bold, TextColor = Color.Red };
 
             var tipoCobroLabelTitle = new Label { Text = "Tipo de cobro: ", FontAttributes = FontAttributes.Bold };
             var tipoCobroPrestamoLabel = new Label
@@ -126,15 +126,15 @@ namespace CobranzaApp
             var idPrestamoView = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { idPrestamoLabelTitle, idPrestamoLabel } };
             var fechaPrestamoView = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { fechaPrestamoLabelTitle, fechaPrestamoLabel } };
             var valorPrestamoView = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { valorPrestamoLabelTitle, valorPrestamoLabel } };
-            var interesPrestamoView = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { interesPrestamindoLabelTitle, interesPrestamoLabel } };
-            var plazoPrestamoView = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { plazoPrestamindoLabelTitle, plazoPrestamoLabel } };
+            var interesPrestamoView = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { interesPrestamoLabelTitle, interesPrestamoLabel } };
+            var plazoPrestamoView = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { plazoPrestamoLabelTitle, plazoPrestamoLabel } };
             var cuotaPrestamoView = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { cuotaPromedioLabelTitle, cuotaPromedioLabel } };
             var abonoPagoView = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { abonoPagoLabelTitle, abonoPagoLabel } };
-            var estadoPrestamoView = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { EstadoPrestamoLabelTitle, estadoPrestamoLabel } };
-            var tipoCobroPrestamindoView = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { tipoCobroLabelTitle, tipoCobroPrestamoLabel } };
+            var estadoPrestamoView = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { estadoPrestamoLabelTitle, estadoPrestamoSwitch } };
+            var tipoCobroPrestamoView = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { tipoCobroLabelTitle, tipoCobroPrestamoLabel } };
             // EndAndExpand lets this horizontal group take the spare width of the vertical parent
             // and push the hint to the right edge of the row.
-            var masInformacionView = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { masInformacionLabelLabel }, HorizontalOptions = LayoutOptions.EndAndExpand };
+            var masInformacionView = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { masInformacionLabel }, HorizontalOptions = LayoutOptions.EndAndExpand };
             var modalidadPrestamoView = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { modalidadPrestamoLabelTitle, modalidadPrestamoLabel } };
 
             //Definimos el padre y la orientacion del Padre de la estructura
@@ -144,7 +144,7 @@ namespace CobranzaApp
             // Views built above but not added here never appear in the row.
             parentView.Children.Add(fechaPrestamoView);
             parentView.Children.Add(valorPrestamoView);
-            parentView.Children.Add(tipoCobroPrestamindoView);
+            parentView.Children.Add(tipoCobroPrestamoView);
             parentView.Children.Add(estadoPrestamoView);
             parentView.Children.Add(masInformacionView);
 

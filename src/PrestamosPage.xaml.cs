@@ -139,7 +139,7 @@ namespace CobranzaApp
                 // overwrites ClienteGlobal.Saldo. An empty string is stored as 0.
                 foreach (Saldo s in saldo.Saldo)
                 {
-                    ClienteGlobal.Saldo = string.IsNullOrEmpty(s.miSaldo) ? 0 : Convert.ToDecimal(s.miSaldo.Replace(".", ",").Replace(",", ","), Utilidades.Utilidades.FormatoDecimal);
+                    ClienteGlobal.Saldo = string.IsNullOrEmpty(s.miSaldo) ? 0 : Convert.ToDecimal(s.miSaldo.Replace(".", ","), Utilidades.Utilidades.FormatoDecimal);
                 }
 
                 // The refreshed balance is pushed back to the server before navigating, so

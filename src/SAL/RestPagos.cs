@@ -35,8 +35,8 @@ namespace CobranzaApp.SAL
             var json = new StringContent(JsonConvert.SerializeObject(pago), Encoding.UTF8, "application/json");
             using (var httpClient = new HttpClient())
             {
-                var x = await httpClient.PostAsync(BaseUrlCrearPago, json);
-                return x.Content.ReadAsStringAsync().Result;
+                var httpResponse = await httpClient.PostAsync(BaseUrlCrearPago, json);
+                return httpResponse.Content.ReadAsStringAsync().Result;
             }
         }
         /// <summary>
@@ -47,8 +47,8 @@ namespace CobranzaApp.SAL
             var json = new StringContent(JsonConvert.SerializeObject(pago), Encoding.UTF8, "application/json");
             using (var httpClient = new HttpClient())
             {
-                var x = await httpClient.PostAsync(BaseUrlActualizarPago, json);
-                return x.Content.ReadAsStringAsync().Result;
+                var httpResponse = await httpClient.PostAsync(BaseUrlActualizarPago, json);
+                return httpResponse.Content.ReadAsStringAsync().Result;
             }
         }
         /// <summary>
@@ -202,8 +202,8 @@ namespace CobranzaApp.SAL
             var json = new StringContent(JsonConvert.SerializeObject(prestamo), Encoding.UTF8, "application/json");
             using (var httpClient = new HttpClient())
             {
-                var x = await httpClient.PostAsync(BaseUrlEliminarPagosPorIdPrestamo, json);
-                return x.Content.ReadAsStringAsync().Result;
+                var httpResponse = await httpClient.PostAsync(BaseUrlEliminarPagosPorIdPrestamo, json);
+                return httpResponse.Content.ReadAsStringAsync().Result;
             }
         }
         /// <summary>
@@ -215,8 +215,8 @@ namespace CobranzaApp.SAL
             var json = new StringContent(JsonConvert.SerializeObject(pago), Encoding.UTF8, "application/json");
             using (var httpClient = new HttpClient())
             {
-                var x = await httpClient.PostAsync(BaseUrlEliminarPago, json);
-                return x.Content.ReadAsStringAsync().Result;
+                var httpResponse = await httpClient.PostAsync(BaseUrlEliminarPago, json);
+                return httpResponse.Content.ReadAsStringAsync().Result;
             }
         }
     }
