@@ -90,8 +90,8 @@ namespace CobranzaApp
                     return;
                 }
 
-                var regexAlfanumericoOnlyNum = new Regex(@"(?!^[0-9. ]*$)(?!^[a-zA-Z. ]*$)^([a-zA-Z0-9. ]{8,})$");
-                if (regexAlfanumericoOnlyNum.IsMatch(contraseñaCobradorEntry.Text) == false)
+                var regexAlfanumerico = new Regex(@"(?!^[0-9. ]*$)(?!^[a-zA-Z. ]*$)^([a-zA-Z0-9. ]{8,})$");
+                if (regexAlfanumerico.IsMatch(contraseñaCobradorEntry.Text) == false)
                 {
                     await DisplayAlert("Alerta!", "La contraseña debe contener números y letras y por lo menos 8 caracteres.", "Aceptar");
                     contraseñaCobradorEntry.Focus();
@@ -123,8 +123,8 @@ namespace CobranzaApp
                 cobrador.PorcentajeComision = (string.IsNullOrEmpty(porcentajeComisionEntry.Text) ? 0 : int.Parse(porcentajeComisionEntry.Text));
                 cobrador.TieneAcceso = (switchTieneAcceso.IsToggled ? "Y" : "N");
 
-                var cobradorCreado = await restCobradores.ActualizarCobrador(cobrador);
-                await DisplayAlert("Registro", cobradorCreado, "Aceptar");
+                var respuesta = await restCobradores.ActualizarCobrador(cobrador);
+                await DisplayAlert("Registro", respuesta, "Aceptar");
 
                 await Navigation.PopAsync();
             }

@@ -1,11 +1,12 @@
-namespace CobranzaApp {
-    using System;
-    using Xamarin.Forms;
-    using Xamarin.Forms.Xaml;
-    
-    
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class ListaCobradoresPage : global::Xamarin.Forms.ContentPage {
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace CobranzaApp
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ListaCobradoresPage : ContentPage
+    {
         
         private  CobranzaApp.SAL.RestCobradores _restCobradores;
 
@@ -47,9 +48,9 @@ namespace CobranzaApp {
                 }
                 else
                 {
-                    string IdCobrador = Utilidades.Utilidades.CodUsuarioLogueado;
+                    string codJefe = Utilidades.Utilidades.CodUsuarioLogueado;
 
-                    DAL.RootObjectCobradores response = await _restCobradores.obtenerCobradoresPorCodigoJefe(IdCobrador);
+                    DAL.RootObjectCobradores response = await _restCobradores.obtenerCobradoresPorCodigoJefe(codJefe);
 
                     if (response.success.Equals(1))
                     {
