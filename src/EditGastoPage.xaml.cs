@@ -103,7 +103,7 @@ namespace CobranzaApp
                 Gasto gasto = new Gasto()
                 {
                     IdGasto = _gasto.IdGasto,
-                    FechaGasto = Convert.ToDateTime(fechaGastoDatePicker.Date),
+                    FechaGasto = fechaGastoDatePicker.Date,
                     ValorGasto = decimal.Parse(valorGastoEntry.Text.Replace('.', ','), Utilidades.Utilidades.FormatoDecimal),
                     DetalleGasto = notaGastoEntry.Text
 

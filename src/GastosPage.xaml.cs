@@ -81,7 +81,7 @@ namespace CobranzaApp
                 {
                     DetalleGasto = detalleGastoEntry.Text,
                     ValorGasto = Convert.ToDecimal(valorGastoEntry.Text.Replace('.', ','), Utilidades.Utilidades.FormatoDecimal), // Asumiendo que usan comma como separador decimal
-                    FechaGasto = Convert.ToDateTime(fechaGastoDatePicker.Date),
+                    FechaGasto = fechaGastoDatePicker.Date,
                     CodigoUsuarioCreador = Utilidades.Utilidades.RolLogueado == "Jefe" ? Utilidades.Utilidades.CodUsuarioLogueado : Utilidades.Utilidades.CodigoJefe,
                     IdCobrador = Utilidades.Utilidades.RolLogueado == "Jefe" ? 0 : Utilidades.Utilidades.IdCobradorLogueado
                 };

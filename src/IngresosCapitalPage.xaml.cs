@@ -44,7 +44,7 @@ namespace CobranzaApp
                     btnCrearIngresoCapital.Text = "Procesando..";
                     var ingreso = new IngresoCapital()
                     {
-                        FechaIngresoCapital = Convert.ToDateTime(fechaIngresoCapitalDatePicker.Date),
+                        FechaIngresoCapital = fechaIngresoCapitalDatePicker.Date,
                         ValorIngresoCapital = Convert.ToDecimal(valorIngresoCapitalEntry.Text.Replace(".", ","), Utilidades.Utilidades.FormatoDecimal),
                         CodigoUsuarioCreador = Utilidades.Utilidades.CodUsuarioLogueado,                        
                     };

@@ -42,8 +42,8 @@ namespace CobranzaApp
         }
 
         /// <summary>
-        /// Opens the tapped expense for editing. The selection is not cleared, so tapping the same
-        /// row again raises no new event.
+        /// Opens the tapped expense for editing. The selection is cleared after the push, so the
+        /// same row can be tapped again.
         /// </summary>
         private async void ListViewlistaGastos_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {

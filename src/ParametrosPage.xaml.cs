@@ -282,8 +282,8 @@ namespace CobranzaApp
                     // decides them; a load that ends after it leaves them alone.
                     if (misCobradores != null) return;
 
-                    // Which button is shown depends on the label text. Changing the wording at 297
-                    // or 352 without changing it here would always show the create button.
+                    // Which button is shown depends on the label text. Changing the wording set
+                    // above without changing it here would always show the create button.
                     if (lblBaseInicial.Text.Contains("Su primer base registrada es:"))
                     {
                         btnGuardarBasInicial.IsVisible = false;

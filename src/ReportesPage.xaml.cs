@@ -143,7 +143,7 @@ namespace CobranzaApp
 									// The newest base (highest IdBase) is the starting capital.
 									// First cannot throw here, because the count check above
 									// proved the filtered list is not empty.
-									var ultimaBase = _rootbases.Bases.Where(a => a.IdCobrador == 0).ToList().OrderByDescending(b => b.IdBase).First();
+									var ultimaBase = _rootbases.Bases.Where(a => a.IdCobrador == 0).OrderByDescending(b => b.IdBase).First();
 
 									#region 1. Suma el total de los prestamos (lista de prestamos por id cobrador, código usuario_creador y estado = 'Activo') y los separa por fechas seleccionadas
 									DAL.RootObjectPrestamos _rootPrestamos = new DAL.RootObjectPrestamos();
@@ -644,7 +644,7 @@ namespace CobranzaApp
 							if (lstBaseEncuentra.Count != 0)
 							{
 								#region ya encontró la base y va por la lista de los prestamos
-								var ultimaBase = _rootbases.Bases.Where(a => a.IdCobrador == 0).ToList().OrderByDescending(b => b.IdBase).First();
+								var ultimaBase = _rootbases.Bases.Where(a => a.IdCobrador == 0).OrderByDescending(b => b.IdBase).First();
 								#region 1. Suma el total de los prestamos (lista de prestamos por id cobrador, código usuario_creador y estado = 'Activo') y los separa por fechas seleccionadas
 								DAL.RootObjectPrestamos _rootPrestamos = new DAL.RootObjectPrestamos();
 								_rootPrestamos = await _restPrestamos.ObtenerPrestamosPorFechasYCodigoUsuarioCreador(codUser, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));

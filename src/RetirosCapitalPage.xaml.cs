@@ -39,7 +39,7 @@ namespace CobranzaApp
                     btnCrearRetiroCapital.Text = "Procesando..";
                     RetiroCapital retiroCapital = new RetiroCapital()
                     {
-                        FechaRetiroCapital = Convert.ToDateTime(fechaRetiroCapitalDatePicker.Date),
+                        FechaRetiroCapital = fechaRetiroCapitalDatePicker.Date,
                         ValorRetiroCapital = Convert.ToDecimal(valorRetiroCapitalEntry.Text.Replace(".", ","), Utilidades.Utilidades.FormatoDecimal),
                         CodigoUsuarioCreador = Utilidades.Utilidades.CodUsuarioLogueado
                     };
