@@ -43,24 +43,24 @@ namespace CobranzaApp
            
             // Each row is a horizontal stack of a caption followed by its value. The id row holds
             // only the value.
-            var horizontalDataTemplate = new StackLayout { Orientation = StackOrientation.Horizontal };
-            horizontalDataTemplate.Children.Add(lblIdBase);            
+            var filaIdBase = new StackLayout { Orientation = StackOrientation.Horizontal };
+            filaIdBase.Children.Add(lblIdBase);            
 
-            var fechaDataTemplate = new StackLayout { Orientation = StackOrientation.Horizontal };
-            fechaDataTemplate.Children.Add(lblTituloFecha);
-            fechaDataTemplate.Children.Add(lblFecha);
+            var filaFecha = new StackLayout { Orientation = StackOrientation.Horizontal };
+            filaFecha.Children.Add(lblTituloFecha);
+            filaFecha.Children.Add(lblFecha);
 
-            var valorDataTemplate = new StackLayout { Orientation = StackOrientation.Horizontal };
-            valorDataTemplate.Children.Add(lblTituloValor);
-            valorDataTemplate.Children.Add(lblValor);
+            var filaValor = new StackLayout { Orientation = StackOrientation.Horizontal };
+            filaValor.Children.Add(lblTituloValor);
+            filaValor.Children.Add(lblValor);
 
             // The three rows are stacked vertically. This cell has no fixed height, so the list
             // must allow uneven rows to show it in full.
-            var principalDataTemplate = new StackLayout { Orientation = StackOrientation.Vertical };
-            principalDataTemplate.Children.Add(horizontalDataTemplate);
-            principalDataTemplate.Children.Add(fechaDataTemplate);
-            principalDataTemplate.Children.Add(valorDataTemplate);
-            View = principalDataTemplate;
+            var contenedorPrincipal = new StackLayout { Orientation = StackOrientation.Vertical };
+            contenedorPrincipal.Children.Add(filaIdBase);
+            contenedorPrincipal.Children.Add(filaFecha);
+            contenedorPrincipal.Children.Add(filaValor);
+            View = contenedorPrincipal;
         }
     }
 }

@@ -11,7 +11,7 @@ namespace CobranzaApp.SAL
     {
         public ListaRptPrestamosDetalleTemplate()
         {
-            var miPpcFechaPrestamo = new Label { Text = "Fecha préstamo: ", FontAttributes = FontAttributes.Bold };
+            var miLblTituloFechaPrestamo = new Label { Text = "Fecha préstamo: ", FontAttributes = FontAttributes.Bold };
             var miLblFechaPrestamoEdited = new Label
             {
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -25,30 +25,30 @@ namespace CobranzaApp.SAL
             {
                 Orientation = StackOrientation.Horizontal,
                 Children = {
-                    miPpcFechaPrestamo,
+                    miLblTituloFechaPrestamo,
                     miLblFechaPrestamoEdited
                 },
             };
 
-            var miPpcNombresCliente = new Label { Text = "Cliente: ", FontAttributes = FontAttributes.Bold };
-            var miNombresClienteEdited = new Label
+            var miLblTituloNombresCliente = new Label { Text = "Cliente: ", FontAttributes = FontAttributes.Bold };
+            var miLblNombresCliente = new Label
             {
                 HorizontalTextAlignment = TextAlignment.Center,
                 HorizontalOptions = LayoutOptions.Start
             };
-            miNombresClienteEdited.SetBinding(Label.TextProperty, "NombresCliente");
+            miLblNombresCliente.SetBinding(Label.TextProperty, "NombresCliente");
 
             var miStlNombresCliente = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 Children =
                 {
-                    miPpcNombresCliente,
-                    miNombresClienteEdited
+                    miLblTituloNombresCliente,
+                    miLblNombresCliente
                 },
             };
 
-            var miPpcValorFormateadoPrestamo = new Label { Text = "Valor del préstamo: ", FontAttributes = FontAttributes.Bold };
+            var miLblTituloValorFormateadoPrestamo = new Label { Text = "Valor del préstamo: ", FontAttributes = FontAttributes.Bold };
             var miLblValorFormateadoPrestamo = new Label
             {
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -63,14 +63,14 @@ namespace CobranzaApp.SAL
                 Orientation = StackOrientation.Horizontal,
                 Children =
                 {
-                    miPpcValorFormateadoPrestamo,
+                    miLblTituloValorFormateadoPrestamo,
                     miLblValorFormateadoPrestamo
                 },
             };
 
             // Stacks the three caption/value rows vertically in date, client, amount order; this
             // becomes the whole cell view.
-            var miStlPpc
+            var miStlPrincipal
                 = new StackLayout
                 {
                     Orientation = StackOrientation.Vertical,
@@ -82,7 +82,7 @@ namespace CobranzaApp.SAL
                     },
                 };
 
-            View = miStlPpc;
+            View = miStlPrincipal;
         }
     }
 }
