@@ -77,7 +77,7 @@ namespace CobranzaApp
                 {
                     IdPrestamo = prestamo.IdPrestamo,
                     IdCliente = int.Parse(idClienteEntry.Text),
-                    FechaPrestamo = Convert.ToDateTime(fechaPrestamoDatePicker.Date),
+                    FechaPrestamo = fechaPrestamoDatePicker.Date,
                     ValorPrestamo = decimal.Parse(valorPrestamoEntry.Text.Replace('.',','), Utilidades.Utilidades.FormatoDecimal),
                     Interes = decimal.Parse(interesEntry.Text.Replace('.', ','), Utilidades.Utilidades.FormatoDecimal),
                     CantidadCuotasPrestamo = int.Parse(cantidadCuotasEntry.Text),

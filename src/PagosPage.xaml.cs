@@ -146,7 +146,7 @@ namespace CobranzaApp
                 Pago pago = new Pago
                 {
                     IdPrestamo = Int32.Parse(lblValorIdPrestamo.Text),
-                    FechaPago = Convert.ToDateTime(fechaPagoDatePicker.Date),
+                    FechaPago = fechaPagoDatePicker.Date,
                     TipoPago = tipoPagoSeleccionado,
                     ValorPago = Convert.ToDecimal(valorPagoEntry.Text.Replace(".", ","), Utilidades.Utilidades.FormatoDecimal),
                     NotaPago = notaPago.Text,

@@ -104,7 +104,7 @@ namespace CobranzaApp
                 Prestamo miPrestamo = new Prestamo
                 {
                     IdCliente = int.Parse(idClienteEntry.Text),
-                    FechaPrestamo = Convert.ToDateTime(fechaPrestamoDatePicker.Date),
+                    FechaPrestamo = fechaPrestamoDatePicker.Date,
                     ValorPrestamo = decimal.Parse(valorPrestamoEntry.Text),
                     Interes = decimal.Parse(interesEntry.Text),
                     CuotaPrestamo = decimal.Parse(cuotaValorLbl.Text),
