@@ -195,11 +195,8 @@ namespace CobranzaApp
 									#endregion
 
 									#region 3. Suma el total de los pagos con tipo pago = "Pago de interés" (lista de pagos por id cobrador, código usuario_creador y estado = 'Activo') y los separa por fechas seleccionadas
-									DAL.RootObjectPagos _rootPagosInteres = new DAL.RootObjectPagos();
-									_rootPagosInteres = await _restPagos.ObtenerPagosPorFechaYCodigoUsuarioCreador(codUser, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));
-
-									////validación si todo si está bien en la consulta
-									if (_rootPagosInteres.success.Equals(1))
+									// The interest and capital sums read the payments list of step 2.
+									if (rptPagos.success.Equals(1))
 									{
 										#region existe y entra por aquí
 										decimal _totalPagadoInteres = 0;
@@ -207,7 +204,7 @@ namespace CobranzaApp
 										// the accent, are counted. Any other spelling is left out
 										// of the interest total but still counts in the overall
 										// payments total.
-										_totalPagadoInteres = _rootPagosInteres.Pagos.Where(a => a.IdCobrador == 0 && a.TipoPago == "Pago de interés").Select(c => c.ValorPago).Sum();
+										_totalPagadoInteres = rptPagos.Pagos.Where(a => a.IdCobrador == 0 && a.TipoPago == "Pago de interés").Select(c => c.ValorPago).Sum();
 
 										lblTotalPagadoAInteres.Text = string.Format("{0:n}", _totalPagadoInteres);
 										#endregion
@@ -219,18 +216,14 @@ namespace CobranzaApp
 									#endregion
 
 									#region 4. Suma el total de los pagos con tipo pago = "Abono a capital" (lista de pagos por id cobrador, código usuario_creador y estado = 'Activo') y los separa por fechas seleccionadas
-									DAL.RootObjectPagos _rootPagosCapital = new DAL.RootObjectPagos();
-									_rootPagosCapital = await _restPagos.ObtenerPagosPorFechaYCodigoUsuarioCreador(codUser, fechaDesde.Date.ToString("yyyy-MM-dd"), fechaHasta.Date.ToString("yyyy-MM-dd"));
-
-									////validación si todo si está bien en la consulta
-									if (_rootPagosCapital.success.Equals(1))
+									if (rptPagos.success.Equals(1))
 									{
 										#region existe y entra por aquí
 										decimal _totalPagadoCapital = 0;
 										// Capital payments are matched by exact type text.
 										// Interest plus capital can be less than total payments if
 										// other payment types exist.
-										_totalPagadoCapital = _rootPagosCapital.Pagos.Where(a => a.IdCobrador == 0 && a.TipoPago == "Abono a capital").Select(c => c.ValorPago).Sum();
+										_totalPagadoCapital = rptPagos.Pagos.Where(a => a.IdCobrador == 0 && a.TipoPago == "Abono a capital").Select(c => c.ValorPago).Sum();
 
 										lblTotalPagadoACapital.Text = string.Format("{0:n}", _totalPagadoCapital);
 										#endregion
